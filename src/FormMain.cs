@@ -14,7 +14,7 @@ using System.Resources;
 using System.Reflection;
 using System.Globalization;
 
-using NorleNor.Communication;
+using Communication;
 using NorleNor.ArmCore;
 using NorleNor.CalnoTor.Models;
 using NorleNor.CalnoTor.Helpers;
@@ -2225,8 +2225,8 @@ namespace NorleNor
             DataCollection combinedCopy = new DataCollection();
 
             // Extract start/end date/times
-            List<DateTime> rmlStart = ViewRml.rmx.GetStartDateTime(true);
-            List<DateTime> rmlEnd = ViewRml.rmx.GetEndDateTime(true);
+            DateTime rmlStart = ViewRml.rmx.GetStartDateTime(true);
+            DateTime rmlEnd = ViewRml.rmx.GetEndDateTime(true);
 
             // Remove Overlapping events
             if (ViewRmh.rmx.dataCollection.Count > 0)

@@ -2,7 +2,7 @@ namespace NorleNor.ArmCore.Arm
 {
     using System;
     using System.Collections.Generic;
-    using NorleNor.ArmCore.Communication;
+    using Communication;
     using System.Diagnostics;
     using System.Linq;
     using System.Threading;

@@ -2,7 +2,7 @@ namespace NorleNor.ArmCore.Arm
 {
     using System;
     using System.Collections.Generic;
-    using NorleNor.ArmCore.Communication;
+    using Communication;
 
     /// <summary>
     /// Carries values between states. Each State copies these fields in its constructor and writes

@@ -2,10 +2,10 @@ namespace NorleNor.ArmCore.Arm
 {
     using System;
     using System.Collections.Generic;
-    using NorleNor.ArmCore.Communication;
+    using Communication;
     using System.IO;
     using System.Linq;
-    using CRC = NorleNor.ArmCore.Communication.CRC;
+    using CRC = Communication.CRC;
 
     /// <summary>
     /// Base of the download state machine. GetCommand gives the command to send in this state, and

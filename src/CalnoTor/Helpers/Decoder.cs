@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using VelraLor.ARM.ReportingTool;
 
 namespace NorleNor.CalnoTor.Helpers
 {

@@ -4,13 +4,14 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 
-using PdfSharp.Drawing;
+using PdfSharpCore.Drawing;
 
 using OxyPlot.Series;
 using OxyPlot;
@@ -262,7 +263,7 @@ namespace NorleNor.CalnoTor.ViewModels
         private void WaterMark(string filename)
         {
             XFont emberReport = new XFont("Times New Roman", 80, XFontStyle.BoldItalic);
-            PdfSharp.Pdf.PdfDocument document = PdfSharp.Pdf.IO.PdfReader.Open(filename);
+            PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(filename);
 
             // Version of PDF must be at least 1.4 to support graphics states
             if (document.Version < 14)
@@ -273,7 +274,7 @@ namespace NorleNor.CalnoTor.ViewModels
             for (int i = 0; i < document.Pages.Count; i++)
             {
 
-                PdfSharp.Pdf.PdfPage page = document.Pages[i];
+                PdfSharpCore.Pdf.PdfPage page = document.Pages[i];
 
                 // Append draws on top of the existing page content.
                 XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append); 
@@ -290,7 +291,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 XGraphicsPath pathBack = new XGraphicsPath();
                 // The text is placed so that its measured box is centred on the page before the
                 // rotation applies.
-                pathBack.AddString("DRAFT · DRAFT · DRAFT", emberReport.FontFamily, XFontStyle.BoldItalic, 80,new PdfSharp.Drawing.XPoint((page.Width -msize.Width)/2,(page.Height-msize.Height)/2), PdfSharp.Drawing.XStringFormats.Default);
+                pathBack.AddString("DRAFT · DRAFT · DRAFT", emberReport.FontFamily, XFontStyle.BoldItalic, 80,new PdfSharpCore.Drawing.XPoint((page.Width -msize.Width)/2,(page.Height-msize.Height)/2), PdfSharpCore.Drawing.XStringFormats.Default);
                 // Alpha 50 of 255 makes the outline and fill about 20 percent opaque, so the page
                 // content stays readable under the mark.
                 XPen pen = new XPen(XColor.FromArgb(50,75,0,130),3);
@@ -366,11 +367,11 @@ namespace NorleNor.CalnoTor.ViewModels
             // Header columns total 380 + 170 = 550 points, shifted 40 points left into the margin.
             column = headerTable.AddColumn(Unit.FromPoint(380));
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             
             column = headerTable.AddColumn(Unit.FromPoint(170));
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             //first row
             Row row = headerTable.AddRow();
@@ -403,13 +404,13 @@ namespace NorleNor.CalnoTor.ViewModels
             {
                 columnFooter = footerTable.AddColumn(Unit.FromPoint(175));
                 columnFooter.Borders.Visible = false;
-                columnFooter.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+                columnFooter.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             }
             for (int i = 0; i < 2; i++)
             {
                 columnFooter = footerTable.AddColumn(Unit.FromPoint(100));
                 columnFooter.Borders.Visible = false;
-                columnFooter.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+                columnFooter.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             }
             Row rowFooter = footerTable.AddRow();
             rowFooter.Format.Font.Size = Unit.FromPoint(7);
@@ -475,7 +476,7 @@ namespace NorleNor.CalnoTor.ViewModels
             {
                 column = table.AddColumn("4.5cm");
                 column.Borders.Visible = false;
-                column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             }
             column = table.AddColumn("0.25cm");
             column.Borders.Right.Visible = true;
@@ -593,25 +594,25 @@ namespace NorleNor.CalnoTor.ViewModels
             row = table.AddRow();
             row.Cells[1].AddParagraph("Compression Rate");
             row.Cells[2].AddParagraph(string.Format("{0} cpm", rmc.CompressionRate));
-            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[3].AddParagraph("Compression Depth");
             // Stored depth is divided by 1000, then 0.1 inch is taken off, so 2100 prints as 2 in.
             // The average depth in the compression summary takes the same 0.1 off.
             row.Cells[4].AddParagraph(string.Format("{0} in.", (rmc.CompressionDepth / 1000d - 0.1)).ToString());
-            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row = table.AddRow();
             row.Cells[1].AddParagraph("Protocol Mode");
             row.Cells[2].AddParagraph(string.Format("{0}", rmc.ProtocolMode));
-            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[3].AddParagraph("Protocol Breath");
             row.Cells[4].AddParagraph(string.Format("{0} seconds", rmc.ProtocolBreaths));
-            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row = table.AddRow();
             row.Cells[1].AddParagraph("Continuous Breathing");
             row.Cells[2].AddParagraph(string.Format("{0} breaths/minute", rmc.ContinuousBreathing));
-            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             // Draws the outer box over every row that exists at this point, so rows added later
             // would sit outside it.
@@ -633,11 +634,11 @@ namespace NorleNor.CalnoTor.ViewModels
             Column column = new Column();
             column = table.AddColumn("7cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             column = table.AddColumn("7cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             // Create the header of the table
             Row row = table.AddRow();
             row.HeadingFormat = true;
@@ -648,8 +649,8 @@ namespace NorleNor.CalnoTor.ViewModels
             row.Cells[0].AddParagraph("EVENT SUMMARY");
             row.Cells[0].MergeRight = table.Columns.Count-1;
             row.Cells[0].Format.Font.Bold = true;
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             List<string> Left;
             List<string> Right;
@@ -685,10 +686,10 @@ namespace NorleNor.CalnoTor.ViewModels
             {
                 row = table.AddRow();
                 row.Cells[0].AddParagraph(Left[i]);
-                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
                 row.Cells[1].AddParagraph(Right[i]);
-                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             }
         }
 
@@ -707,11 +708,11 @@ namespace NorleNor.CalnoTor.ViewModels
             Column column = new Column();
             column = table.AddColumn("7cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             column = table.AddColumn("7cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             // Create the header of the table
             Row row = table.AddRow();
             row.HeadingFormat = true;
@@ -722,21 +723,21 @@ namespace NorleNor.CalnoTor.ViewModels
             row.Cells[0].AddParagraph("COMPRESSION SUMMARY");
             row.Cells[0].MergeRight = 1;
             row.Cells[0].Format.Font.Bold = true;
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
 
             row = table.AddRow();
             row.Cells[0].AddParagraph("Total Active Time");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(activeDuration.ToString(@"hh\:mm\:ss"));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row = table.AddRow();
             row.Cells[0].AddParagraph("Compressions");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(totalCompressionCount.ToString());
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             // These are shares of active time. For example, 90 s paused in 600 s active gives 15%
             // paused and 85% compressing. Each share is clamped and rounded separately. With a
@@ -746,38 +747,38 @@ namespace NorleNor.CalnoTor.ViewModels
             double pauseTimePercent = Math.Round(boundPercent((totalTimePaused.TotalMilliseconds / activeDuration.TotalMilliseconds) * 100));
             row = table.AddRow();
             row.Cells[0].AddParagraph("Time Compressing");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].AddParagraph(string.Format("{0} ({1}%)",(activeDuration-totalTimePaused).ToString(@"hh\:mm\:ss"),compressionTimePercent));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row = table.AddRow();
             row.Cells[0].AddParagraph("Time Paused");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(string.Format("{0} ({1}%)",totalTimePaused.ToString(@"hh\:mm\:ss"), pauseTimePercent));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
 
             row = table.AddRow();
             row.Cells[0].AddParagraph("Longest Pause");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(string.Format("{0}", longestPause.ToString(@"hh\:mm\:ss")));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row = table.AddRow();
             row.Cells[0].AddParagraph(string.Format("Pauses > {0} seconds", 10));
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(string.Format("{0}",tenSecondPauseCount));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row = table.AddRow();
             row.Cells[0].AddParagraph(string.Format("Pauses > {0} seconds", 20));
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             row.Cells[1].AddParagraph(string.Format("{0}", twentySecondPauseCount));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             //display in inches
             if (avgCompressionDepth-0.1 > 0)
@@ -786,10 +787,10 @@ namespace NorleNor.CalnoTor.ViewModels
                 // reports leave avgCompressionDepth at 0, so they never show it.
                 row = table.AddRow();
                 row.Cells[0].AddParagraph("Avg Compression Depth");
-                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
                 row.Cells[1].AddParagraph(string.Format("{0:f1} inches",avgCompressionDepth-0.1));
-                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             }
 
             // compressionTime is in milliseconds. For example, 1,080,000 ms is 18 minutes, and
@@ -805,12 +806,12 @@ namespace NorleNor.CalnoTor.ViewModels
             
             row = table.AddRow();
             row.Cells[0].AddParagraph("Avg Compression Rate");
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             // The rate is rounded to one decimal, then truncated: 99.96 shows 100, and 99.94 shows
             // 99.
             row.Cells[1].AddParagraph(string.Format("{0} cpm", (int)compressionRate));
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
         }
 
         private void CreateCompressionPieChartsSection(ref Section section, ref Paragraph paragraph)
@@ -828,10 +829,10 @@ namespace NorleNor.CalnoTor.ViewModels
             Column column = new Column();
             column = table.AddColumn("9cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             column = table.AddColumn("9cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             // Create the header of the table
             Row row = table.AddRow();
             row.HeadingFormat = true;
@@ -842,13 +843,13 @@ namespace NorleNor.CalnoTor.ViewModels
             paragraph.Format.Font.Color = Color.FromCmyk(0, 0, 0, 100);
             row.Cells[0].AddParagraph("COMPRESSION OVERVIEW");
             row.Cells[0].Format.Font.Bold = true;
-            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row.Cells[1].AddParagraph("COMPRESSION RATIO");
             row.Cells[1].Format.Font.Bold = true;
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row = table.AddRow();
 
@@ -856,7 +857,7 @@ namespace NorleNor.CalnoTor.ViewModels
             {
                 // Chart strings may be file names or base64: image strings. Each image is added in
                 // its own try, so a throw from one leaves the other in place.
-                Image image1 = row.Cells[0].AddParagraph().AddImage(compressionOverViewPieChart);
+                Image image1 = row.Cells[0].AddParagraph().AddImage(ImageFromAddress(compressionOverViewPieChart));
                 image1.LockAspectRatio = true;
                 image1.Width = Unit.FromPoint(250);
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
@@ -868,7 +869,7 @@ namespace NorleNor.CalnoTor.ViewModels
 
             try
             {
-                Image image2 = row.Cells[1].AddParagraph().AddImage(compressionFractionPieChart);
+                Image image2 = row.Cells[1].AddParagraph().AddImage(ImageFromAddress(compressionFractionPieChart));
                 image2.LockAspectRatio = true;
                 image2.Width = Unit.FromPoint(250);
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Center;
@@ -882,7 +883,7 @@ namespace NorleNor.CalnoTor.ViewModels
             // compressionFraction is printed as supplied, followed by a percent sign.
             row.Cells[1].AddParagraph(string.Format("{0}\t{1}%", "Compression Fraction", compressionFraction));
             row.Cells[1].Format.Font.Bold = true;
-            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
 
 
             // Create the header of the table
@@ -894,10 +895,10 @@ namespace NorleNor.CalnoTor.ViewModels
             legendTable.Rows.LeftIndent = Unit.FromPoint(45);
             Column legendColumn = new Column();
             legendColumn = legendTable.AddColumn("7cm");
-            legendColumn.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            legendColumn.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
 
             legendColumn = legendTable.AddColumn("7cm");
-            legendColumn.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            legendColumn.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             Row legendRow = legendTable.AddRow();
             legendRow.HeadingFormat = true;
             legendRow.Format.Alignment = ParagraphAlignment.Center;
@@ -906,13 +907,13 @@ namespace NorleNor.CalnoTor.ViewModels
             paragraph.Format.Font.Color = Color.FromCmyk(0, 0, 0, 100);
             legendRow.Cells[0].AddParagraph("LEGEND");
             legendRow.Cells[0].Format.Font.Bold = true;
-            legendRow.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            legendRow.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             legendRow.Cells[0].MergeRight = 1;
-            legendRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            legendRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             legendRow = legendTable.AddRow();
             legendRow.Cells[0].Format.Alignment = ParagraphAlignment.Center;
-            legendRow.Cells[0].AddParagraph().AddImage(compressionLegend);
+            legendRow.Cells[0].AddParagraph().AddImage(ImageFromAddress(compressionLegend));
             legendRow.Cells[0].MergeRight = 1;
         }
 
@@ -931,7 +932,7 @@ namespace NorleNor.CalnoTor.ViewModels
             Column column = new Column();
             column = table.AddColumn(Unit.FromPoint(515));
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             // Create the header of the table
             Row row = table.AddRow();
@@ -945,7 +946,7 @@ namespace NorleNor.CalnoTor.ViewModels
             row.Cells[0].AddParagraph("EVENT TIMELINE");
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             paragraph = section.AddParagraph();
             paragraph.AddLineBreak();
@@ -965,7 +966,7 @@ namespace NorleNor.CalnoTor.ViewModels
             // 550 points wide and 40 points left of the margin, the same as the header.
             column = timeTable.AddColumn(Unit.FromPoint(550));
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             for (int i = 0; i < imageFileNames.Count; i++)
             {
@@ -982,11 +983,11 @@ namespace NorleNor.CalnoTor.ViewModels
                     
                     row = timeTable.AddRow();
                     row.Format.Alignment = ParagraphAlignment.Center;
-                    row[0].AddParagraph().AddImage(eventTimelineLegend);
+                    row[0].AddParagraph().AddImage(ImageFromAddress(eventTimelineLegend));
                 }
                 row = timeTable.AddRow();
                 row.Format.Alignment = ParagraphAlignment.Center;
-                row[0].AddParagraph().AddImage(imageFileNames[i]);
+                row[0].AddParagraph().AddImage(ImageFromAddress(imageFileNames[i]));
             }
             if (imageFileNames.Count % 5 != 0)
             {
@@ -997,7 +998,7 @@ namespace NorleNor.CalnoTor.ViewModels
 
                 row = timeTable.AddRow();
                 row.Format.Alignment = ParagraphAlignment.Center;
-                row[0].AddParagraph().AddImage(eventTimelineLegend);
+                row[0].AddParagraph().AddImage(ImageFromAddress(eventTimelineLegend));
             }
             #endregion
         }
@@ -1019,23 +1020,23 @@ namespace NorleNor.CalnoTor.ViewModels
             Column column = new Column();
             column = table.AddColumn("4cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             column = table.AddColumn("11cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             column = table.AddColumn("4cm");
             column.Borders.Visible = false;
-            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             // Create the header of the table
             Row row = table.AddRow();
             row.HeadingFormat = true;
-            row.Shading.Color = Color.FromRgb(186,198,217);
+            row.Shading.Color = new Color(186,198,217);
 
             row.Format.Alignment = ParagraphAlignment.Center;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[0].Format.Font.Bold = true;
 
             row.Cells[0].AddParagraph("EVENT INFORMATION");
@@ -1052,25 +1053,25 @@ namespace NorleNor.CalnoTor.ViewModels
                 row.Cells[0].AddParagraph("TIME (LOCAL)");
                 row.Cells[0].Format.Font.Bold = true;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             }
             else
             {
                 row.Cells[0].AddParagraph("TIME (UTC)");
                 row.Cells[0].Format.Font.Bold = true;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             }
             
             row.Cells[1].AddParagraph("DEVICE EVENT");
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row.Cells[2].AddParagraph("EVENT DATA");
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             
             List<DataTag> fullTagList = selectedEvent.GetTagList();
             List<DataTag> fileredTagList = new List<DataTag>();
@@ -1157,7 +1158,7 @@ namespace NorleNor.CalnoTor.ViewModels
                     row = table.AddRow();
                     row.Cells[0].AddParagraph(TimeDefinition(tempDateTime).ToString("yyyy/MM/dd"));
                     row.Cells[0].MergeRight = table.Columns.Count-1;
-                    row.Shading.Color = Color.FromRgb(225, 225, 225);
+                    row.Shading.Color = new Color(225, 225, 225);
                 }
 
                 //checking for blank time stamps in the old ARMs, manually setting to 1/1/0001
@@ -1182,28 +1183,28 @@ namespace NorleNor.CalnoTor.ViewModels
                                 row = table.AddRow();
                                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                 row.Cells[2].AddParagraph(lastBattID);
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
                                 row = table.AddRow();
                                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                 row.Cells[2].AddParagraph(string.Format("{0}",chargeStateHolder[0]));
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
                                 row = table.AddRow();
                                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                 row.Cells[2].AddParagraph(currentBattID);
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
                                 row = table.AddRow();
                                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                 row.Cells[2].AddParagraph(string.Format("{0}", chargeStateHolder[1]));
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                                 
@@ -1216,14 +1217,14 @@ namespace NorleNor.CalnoTor.ViewModels
                                 row = table.AddRow();
                                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                 row.Cells[2].AddParagraph(currentBattID);
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                                 try{
                                     row = table.AddRow();
                                     row.Cells[1].AddParagraph("BATTERY CHARGE");
                                     row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                                    row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                                    row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                                     row.Cells[2].AddParagraph(string.Format("{0}", chargeStateHolder[chargeStateHolder.Count-1]));
                                     row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                                 }catch(Exception e){
@@ -1252,7 +1253,7 @@ namespace NorleNor.CalnoTor.ViewModels
                         // again from the running counter.
                         row.Cells[1].AddParagraph(eventData.dataType.Replace("_", " "));
                         row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                        row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row.Cells[2].AddParagraph(eventData.data.ToString());
                         row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                         if (eventData.dataType.Contains("WARN"))
@@ -1289,7 +1290,7 @@ namespace NorleNor.CalnoTor.ViewModels
                     row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph(eventData.dataType.Replace("_", " "));
                     row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                    row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                     
                     if (eventData.dataType.Contains("WARN"))
@@ -1326,7 +1327,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 row = table.AddRow();
                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 // data is a string, so the D specifier has no effect and the text is appended as
                 // is: "123" prints as 55000123.
                 row.Cells[2].AddParagraph(string.Format("55000{0:D000000}",lastBatID.data));
@@ -1336,7 +1337,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 row = table.AddRow();
                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-                row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph(string.Format("{0}%", lastBatCharge.data));
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
@@ -1437,12 +1438,26 @@ namespace NorleNor.CalnoTor.ViewModels
                 // Rewinds before reading, since writing leaves the position at the end.
                 stream.Seek(0, System.IO.SeekOrigin.Begin);
                 stream.Read(buffer, 0, length);
-                // MigraDoc's AddImage accepts this "base64:" prefix in place of a file name, so
+                // ImageFromAddress turns this "base64:" string into the image AddImage takes, so
                 // the chart is never written to disk.
                 string imageFileName = "base64:" + Convert.ToBase64String(buffer);
                 return imageFileName;
             }
             return "";
+        }
+
+        /// <summary>
+        /// MigraDocCore takes images as image sources, so the "base64:" strings of the charts and
+        /// legends are decoded into one.
+        /// </summary>
+        private static ImageSource.IImageSource ImageFromAddress(string address)
+        {
+            if (ImageSource.ImageSourceImpl == null)
+            {
+                ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+            }
+            byte[] image = Convert.FromBase64String(address.Substring("base64:".Length));
+            return ImageSource.FromBinary(Guid.NewGuid().ToString(), () => image, 100);
         }
         #endregion
 
@@ -1450,7 +1465,7 @@ namespace NorleNor.CalnoTor.ViewModels
         void DefineStyles()
         {
             // Get the predefined style Normal.
-            MigraDoc.DocumentObjectModel.Style style = document.Styles["Normal"];
+            MigraDocCore.DocumentObjectModel.Style style = document.Styles["Normal"];
             // Because all styles are derived from Normal, the next line changes the 
             // font of the whole document. Or, more exactly, it changes the font of
             // all styles and paragraphs that do not redefine the font.

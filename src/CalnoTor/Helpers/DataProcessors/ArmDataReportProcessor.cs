@@ -207,15 +207,15 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 });
 
                 LineSeries s1 = new LineSeries() { LineStyle = LineStyle.LongDashDotDot };
-                s1.Points.Add(new DataPoint(DateTimeAxis.ToDouble(minTime), 2 + 0.1));
-                s1.Points.Add(new DataPoint(DateTimeAxis.ToDouble(maxTime), 2 + 0.1));
+                s1.Points.Add(new OxyPlot.DataPoint(DateTimeAxis.ToDouble(minTime), 2 + 0.1));
+                s1.Points.Add(new OxyPlot.DataPoint(DateTimeAxis.ToDouble(maxTime), 2 + 0.1));
                 s1.Color = OxyColors.Black;
                 pm.Series.Add(s1);
 
 
                 LineSeries s2 = new LineSeries() { LineStyle = LineStyle.LongDash };
-                s2.Points.Add(new DataPoint(DateTimeAxis.ToDouble(minTime), 0));
-                s2.Points.Add(new DataPoint(DateTimeAxis.ToDouble(maxTime), 0));
+                s2.Points.Add(new OxyPlot.DataPoint(DateTimeAxis.ToDouble(minTime), 0));
+                s2.Points.Add(new OxyPlot.DataPoint(DateTimeAxis.ToDouble(maxTime), 0));
                 s2.Color = OxyColors.Black;
                 pm.Series.Add(s2);
 

@@ -8,7 +8,6 @@ using OxyPlot.WindowsForms;
 
 using NorleNor.CalnoTor.Models;
 using NorleNor.CalnoTor.Helpers;
-using NorleNor.CalnoTor.Helpers.Graphs;
 
 namespace NorleNor.CalnoTor.Helpers.DataProcessors{
     /// <summary>

@@ -1,4 +1,3 @@
-using NorleNor.CalnoTor.Helpers.FormattingHelpers;
 using NorleNor.CalnoTor.Models;
 using OxyPlot;
 using OxyPlot.Series;
