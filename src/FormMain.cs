@@ -531,6 +531,9 @@ namespace NorleNor
             return false;
         }
 
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern IntPtr readlink(string path, byte[] buffer, IntPtr size);
+
         /// <summary>
         /// Serial ports are found through WMI Win32_PnPEntity filtered by manufacturer, then
         /// cross-checked against SerialPort.GetPortNames.
@@ -539,6 +542,21 @@ namespace NorleNor
         {
             List<string> applicablePortNames = new List<string>();
             string[] standardPortNames = System.IO.Ports.SerialPort.GetPortNames();
+
+            // Mono has no WMI and lists /dev/tty* names: on Linux, udev's by-id links name the maker.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                foreach (string link in Directory.Exists("/dev/serial/by-id") ? Directory.GetFiles("/dev/serial/by-id", "*Velralor*") : new string[0])
+                {
+                    byte[] target = new byte[256];
+                    int length = (int)readlink(link, target, (IntPtr)target.Length);
+                    string port = Path.GetFullPath(Path.Combine("/dev/serial/by-id", System.Text.Encoding.ASCII.GetString(target, 0, Math.Max(length, 0))));
+                    if (standardPortNames.Contains(port))
+                        applicablePortNames.Add(port);
+                }
+                applicablePortNames.Sort();
+                return applicablePortNames;
+            }
 
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PnPEntity WHERE Manufacturer = 'Velralor, LLC'"))
             {

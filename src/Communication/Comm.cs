@@ -41,6 +41,7 @@ namespace Communication
             try
             {
                 port.Open();
+                ReadOnMono();
             }
             catch (Exception)
             {
@@ -74,6 +75,35 @@ namespace Communication
                 {
                     //Call event handler back in the application
                     DataReceived(tmplst);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Mono's SerialPort never raises DataReceived, so a reader thread hands on what arrives
+        /// the same way while the port is open.
+        /// </summary>
+        void ReadOnMono()
+        {
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                new System.Threading.Thread(ReadWhileOpen) { IsBackground = true }.Start();
+            }
+        }
+
+        void ReadWhileOpen()
+        {
+            try
+            {
+                while (port.IsOpen)
+                {
+                    if (port.BytesToRead > 0)
+                        port_DataReceived(port, null);
+                    else
+                        System.Threading.Thread.Sleep(5);
                 }
             }
             catch (Exception)
@@ -135,6 +165,7 @@ namespace Communication
         public void OpenPort()
         {
             port.Open();
+            ReadOnMono();
         }
         #endregion
     }
