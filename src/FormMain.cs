@@ -1857,8 +1857,8 @@ namespace NorleNor
                         if (Directory.GetFiles(folder).Count() > 0)
                         {
                             // Takes the last path segment. For example, "C:\ACC\Logs\12345" gives
-                            // "12345".
-                            string val = folder.Substring(folder.LastIndexOf("\\") + 1, folder.Length - folder.LastIndexOf("\\") - 1);
+                            // "12345", and so does Mono's "C:\ACC\Logs/12345".
+                            string val = Path.GetFileName(folder);
                             long num;
                             if (Int64.TryParse(val, out num))
                             {
@@ -1907,7 +1907,7 @@ namespace NorleNor
                 { MessageBox.Show(rm.GetString("strDirectoryNotFound")); return; }
                 if (!File.Exists(path))
                 { MessageBox.Show(rm.GetString("strFileNotFound")); return; }
-                Process.Start(pathDir);
+                Program.OpenWithShell(pathDir);
             }
         }
         private void pictureRefresh_Click(object sender, EventArgs e)
@@ -2010,7 +2010,7 @@ namespace NorleNor
                 { MessageBox.Show(rm.GetString("strDirectoryNotFound")); return; }
                 if (!File.Exists(path))
                 { MessageBox.Show(rm.GetString("strFileNotFound")); return; }
-                Process.Start(pathDir);
+                Program.OpenWithShell(pathDir);
             }
         }
 
@@ -2108,7 +2108,7 @@ namespace NorleNor
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(files[0]);
+                    Program.OpenWithShell(files[0]);
                 }
                 catch (Exception ex)
                 {
@@ -2312,13 +2312,9 @@ namespace NorleNor
 
                 foreach (ListViewItem item in listViewDailyEvents.SelectedItems)
                 {
-                    // ListViewSubItem.ToString() returns "ListViewSubItem: {text}", so the text
-                    // between the braces is cut out. For example, "ListViewSubItem: {08:15:30}"
-                    // gives "08:15:30".
-                    string time = item.SubItems[1].ToString();
-                    int start = time.IndexOf("{") + 1;
-                    int count = time.IndexOf("}") - start;
-                    time = time.Substring(start, count);
+                    // The row's time, e.g. "08:15:30" (Mono's ListViewSubItem.ToString() does not
+                    // hold the text, so it is read from Text).
+                    string time = item.SubItems[1].Text;
                     // The selected calendar day plus the row time gives a full date/time parsed
                     // with the current culture. Rows whose text does not parse are dropped
                     // silently.

@@ -32,5 +32,17 @@ namespace NorleNor
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new FormMain());
         }
+
+        /// <summary>
+        /// Opens a document or folder with the desktop's program for it. Mono's shell execute
+        /// never hands such a path on to xdg-open, so there xdg-open is started by name, with the
+        /// path's backslashes turned into slashes.
+        /// </summary>
+        internal static System.Diagnostics.Process OpenWithShell(string path)
+        {
+            if (Type.GetType("Mono.Runtime") != null)
+                return System.Diagnostics.Process.Start("xdg-open", "\"" + path.Replace('\\', '/') + "\"");
+            return System.Diagnostics.Process.Start(path);
+        }
     }
 }

@@ -240,7 +240,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 // exception is swallowed below and leaves it empty, so an empty ReportFileName
                 // means no report was recorded.
                 pdfRenderer.PdfDocument.Save(filename);
-                Process.Start(filename);
+                Program.OpenWithShell(filename);
                 this.reportFileName = filename;
             }
             catch

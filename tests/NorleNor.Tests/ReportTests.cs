@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NorleNor.CalnoTor.Helpers;
+using NorleNor.CalnoTor.Helpers.DataProcessors;
+using NorleNor.CalnoTor.Models;
+using NorleNor.CalnoTor.ViewModels;
+using Xunit;
+
+namespace NorleNor.Tests
+{
+    /// <summary>
+    /// The Report tab's jobs through the classes in the order FormMain joins them: the .rmc is
+    /// decoded, its companions found and decoded, the views built and a report rendered.
+    /// </summary>
+    public class ReportTests : IDisposable
+    {
+        static readonly DateTime Day1 = new DateTime(2026, 11, 3, 9, 15, 0);
+        static readonly DateTime Day2 = new DateTime(2026, 11, 5, 14, 40, 0);
+        readonly string folder = Path.Combine(Path.GetTempPath(), "norlenor-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        static byte[] Stream(bool strokeData)
+        {
+            return new RecordFiles().Time("TIMESTAMP", Day1.AddSeconds(-5))
+                .Event(Day1, "RUN_PROTOCOL", 40, strokeData, 1000, warning: true)
+                .Event(Day2, "RUN_CONTINUOUS", 50, strokeData, 1040).Bytes;
+        }
+
+        static DataCollection Decode(string file)
+        {
+            var decoder = new Decoder(file, RecordedDataDefinition.velralorDataTypeDef);
+            decoder.ProcessRawData(RecordedDataDefinition);
+            return decoder.armData;
+        }
+
+        static Definitions RecordedDataDefinition { get { return RecordFiles.Def; } }
+
+        RmcDataReportProcessor LoadRmc(out string rmc)
+        {
+            rmc = RecordFiles.Write(folder, "35001234", "20261105_150000", Stream(true), Stream(false));
+            var decoder = new Decoder(rmc, RecordedDataDefinition.velralorConfigDataTypeDef);
+            decoder.ProcessRawData(RecordedDataDefinition);
+            return new RmcDataReportProcessor(decoder.RMC);
+        }
+
+        [Fact]
+        public void AUnitsFilesDecodeIntoMarkedEventDays()
+        {
+            string rmc;
+            var processor = LoadRmc(out rmc);
+            Assert.Equal("35001234", processor.DeviceSerialNumber);
+            Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), processor.RmhFileName);
+
+            var history = new ViewModelRmx(Decode(processor.RmhFileName));
+            history.SetSourceType("rmh");
+            var headers = history.GetEventHeaders();
+            Assert.Equal(new[] { Day1.AddSeconds(-5), Day2 }, headers.Select(h => h.Item1));
+            Assert.Equal(new[] { true, true }, headers.Select(h => h.Item2));
+            Assert.Equal(new[] { true, false }, headers.Select(h => h.Item3));
+
+            var day2 = history.GetEvents2Header(new List<DateTime> { Day2.Date.AddHours(23) }).Single();
+            Assert.Equal("rmh", day2.Item3);
+            Assert.Equal("00:01:10", day2.Item4);
+        }
+
+        [Theory]
+        [InlineData(30, 1)]
+        [InlineData(31, 2)]
+        public void AStartupOpensANewEventOnlyAfterAGapOfOver30Seconds(int gap, int events)
+        {
+            var records = new RecordFiles().Time("TIMESTAMP", Day1.AddSeconds(-5)).Event(Day1, "RUN_PROTOCOL", 3, false, 10);
+            DateTime lastTime = Day1.AddSeconds(10 + 3 * 0.6 + 30);
+            records.Event(lastTime.AddSeconds(gap), "RUN_PROTOCOL", 3, false, 13);
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "gap.rmh");
+            File.WriteAllBytes(file, records.Bytes);
+            Assert.Equal(events, Decode(file).dataCollection.Count);
+        }
+
+        [Theory]
+        [InlineData("rml", false, "")]
+        [InlineData("rmh", true, "Case 7")]
+        public void APdfReportIsWrittenForAnEvent(string fileType, bool localTime, string eventId)
+        {
+            string rmc;
+            var rmcProcessor = LoadRmc(out rmc);
+            DataCollection decoded = Decode(fileType == "rml" ? rmcProcessor.RmlFileName : rmcProcessor.RmhFileName);
+            var selected = new DataCollection();
+            selected.AddRangeToCollection(new List<DataEvent> { decoded.FindDataEventDateTime(Day1.AddSeconds(-5)) });
+            selected.ProcessCollection();
+            TimeSpan correctTime = TimeSpan.Parse(rmcProcessor.TimeDifference);
+            ArmDataReportProcessor processor = fileType == "rml"
+                ? (ArmDataReportProcessor)new RmlDataReportProcessor(selected, localTime, correctTime)
+                : new RmhDataReportProcessor(selected, localTime, correctTime);
+
+            string reports = Path.Combine(folder, "Reports");
+            var report = new ViewModelReport(rmcProcessor, processor, eventId, reports);
+
+            Assert.StartsWith(Path.Combine(reports, "35001234"), Path.GetFullPath(report.ReportFileName));
+            Assert.Contains(eventId, Path.GetFileName(report.ReportFileName));
+            Assert.True(new FileInfo(report.ReportFileName).Length > 10000);
+        }
+    }
+}
