@@ -67,7 +67,7 @@ namespace NorleNor.Tests
                 "App_Build_Date=2026/11/01", "Unit=2026/11/05 15:00:07", "Battery_SN=4242", "Battery_Charge=87", "Current_compressions=1500",
                 "Next_maintenance=98", "Boot_Version=1.2", "Code_version=2.5", "", "[Config]" };
             for (int i = 0; i <= 32; i++)
-                lines.Add(string.Format("Config_{0:00}={1}", i, i == 1 ? "92 13 16 02" : i == 2 ? "00 D9 8C 24" : i == 3 ? "66 1E 34 08 00 02 0A 00 DC 05" : i == 30 ? "41 52 4D 2D 37" : ""));
+                lines.Add(string.Format("Config_{0:00}={1}", i, i == 1 ? "92 13 16 02" : i == 2 ? "00 B6 70 24" : i == 3 ? "66 1E 34 08 00 02 0A 00 DC 05" : i == 30 ? "41 52 4D 2D 37" : ""));
             lines.AddRange(new[] { "", "[Log]", "File_name=" + name + ".rml", "", "[History]", "File_name=" + name + ".rmh" });
             File.WriteAllLines(name + ".rmc", lines);
             return name + ".rmc";

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using NorleNor.CalnoTor.Helpers;
 using NorleNor.CalnoTor.Helpers.DataProcessors;
 using NorleNor.CalnoTor.Models;
@@ -18,6 +20,7 @@ namespace NorleNor.Tests
     {
         static readonly DateTime Day1 = new DateTime(2026, 11, 3, 9, 15, 0);
         static readonly DateTime Day2 = new DateTime(2026, 11, 5, 14, 40, 0);
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         readonly string folder = Path.Combine(Path.GetTempPath(), "norlenor-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
@@ -67,6 +70,29 @@ namespace NorleNor.Tests
             var day2 = history.GetEvents2Header(new List<DateTime> { Day2.Date.AddHours(23) }).Single();
             Assert.Equal("rmh", day2.Item3);
             Assert.Equal("00:01:10", day2.Item4);
+        }
+
+        [Fact]
+        public void HistoryEventsJoinTheLogOnesOnceEach()
+        {
+            string rmc;
+            var processor = LoadRmc(out rmc);
+            DateTime day0 = Day1.AddDays(-1);
+            File.WriteAllBytes(processor.RmhFileName, new RecordFiles().Time("TIMESTAMP", day0.AddSeconds(-5))
+                .Event(day0, "RUN_CONTINUOUS", 20, false, 980).Time("STARTUP", Day1.AddSeconds(-5)).Bytes);
+            var form = FormatterServices.GetUninitializedObject(typeof(FormMain));
+            foreach (var view in new[] { "rml", "rmh" })
+            {
+                var viewModel = new ViewModelRmx(Decode(view == "rml" ? processor.RmlFileName : processor.RmhFileName));
+                viewModel.SetSourceType(view);
+                typeof(FormMain).GetProperty(view == "rml" ? "ViewRml" : "ViewRmh", Private).SetValue(form, viewModel);
+            }
+
+            typeof(FormMain).GetMethod("CombineRmhAndRml", Private).Invoke(form, null);
+
+            var combined = (ViewModelRmx)typeof(FormMain).GetProperty("ViewRmx", Private).GetValue(form);
+            Assert.Equal(new[] { "rmh", "rml", "rml" }, combined.rmx.dataCollection.Select(e => e.SourceType));
+            Assert.Equal(new[] { day0.AddSeconds(-5), Day1.AddSeconds(-5), Day2 }, combined.GetEventHeaders().Select(h => h.Item1));
         }
 
         [Theory]
