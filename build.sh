@@ -4,7 +4,7 @@ set -eo pipefail
 cd "$(dirname "$0")"
 root=$PWD
 dotnet build tests/NorleNor.Tests -nologo -v q
-[ -d stubs/ArmUnit ] && dotnet build stubs/ArmUnit -nologo -v q
+dotnet build stubs/ArmUnit -nologo -v q
 mkdir -p stubs/build
 gcc -shared -fPIC -O2 -o stubs/build/ptyserial.so stubs/ptyserial.c -ldl
 packages=${NUGET_PACKAGES:-$HOME/.nuget/packages}

@@ -11,8 +11,8 @@
  * plain serial_struct and accepted. Every other request goes to the real
  * ioctl unchanged.
  *
- * Build: gcc -shared -fPIC -O2 -Wall -o build/ptyserial.so stubs/ptyserial.c -ldl
- * Use:   LD_PRELOAD=$PWD/build/ptyserial.so mono NorleNor.exe
+ * Build: gcc -shared -fPIC -O2 -o stubs/build/ptyserial.so stubs/ptyserial.c -ldl
+ * Use:   LD_PRELOAD=$PWD/stubs/build/ptyserial.so mono src/bin/Debug/net48/NorleNor.exe
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>

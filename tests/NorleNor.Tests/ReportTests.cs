@@ -44,6 +44,12 @@ namespace NorleNor.Tests
 
         static Definitions RecordedDataDefinition { get { return RecordFiles.Def; } }
 
+        /// <summary>The unit's folder holds the companions the .rmc names, as FormMain looks them up.</summary>
+        string UnitFile(string name)
+        {
+            return Path.Combine(folder, "35001234", name);
+        }
+
         RmcDataReportProcessor LoadRmc(out string rmc)
         {
             rmc = RecordFiles.Write(folder, "35001234", "20261105_150000", Stream(true), Stream(false));
@@ -58,9 +64,9 @@ namespace NorleNor.Tests
             string rmc;
             var processor = LoadRmc(out rmc);
             Assert.Equal("35001234", processor.DeviceSerialNumber);
-            Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), processor.RmhFileName);
+            Assert.Equal(Path.GetFileName(Path.ChangeExtension(rmc, ".rmh")), processor.RmhFileName);
 
-            var history = new ViewModelRmx(Decode(processor.RmhFileName));
+            var history = new ViewModelRmx(Decode(UnitFile(processor.RmhFileName)));
             history.SetSourceType("rmh");
             var headers = history.GetEventHeaders();
             Assert.Equal(new[] { Day1.AddSeconds(-5), Day2 }, headers.Select(h => h.Item1));
@@ -78,12 +84,12 @@ namespace NorleNor.Tests
             string rmc;
             var processor = LoadRmc(out rmc);
             DateTime day0 = Day1.AddDays(-1);
-            File.WriteAllBytes(processor.RmhFileName, new RecordFiles().Time("TIMESTAMP", day0.AddSeconds(-5))
+            File.WriteAllBytes(UnitFile(processor.RmhFileName), new RecordFiles().Time("TIMESTAMP", day0.AddSeconds(-5))
                 .Event(day0, "RUN_CONTINUOUS", 20, false, 980).Time("STARTUP", Day1.AddSeconds(-5)).Bytes);
             var form = FormatterServices.GetUninitializedObject(typeof(FormMain));
             foreach (var view in new[] { "rml", "rmh" })
             {
-                var viewModel = new ViewModelRmx(Decode(view == "rml" ? processor.RmlFileName : processor.RmhFileName));
+                var viewModel = new ViewModelRmx(Decode(UnitFile(view == "rml" ? processor.RmlFileName : processor.RmhFileName)));
                 viewModel.SetSourceType(view);
                 typeof(FormMain).GetProperty(view == "rml" ? "ViewRml" : "ViewRmh", Private).SetValue(form, viewModel);
             }
@@ -116,7 +122,7 @@ namespace NorleNor.Tests
         {
             string rmc;
             var rmcProcessor = LoadRmc(out rmc);
-            DataCollection decoded = Decode(fileType == "rml" ? rmcProcessor.RmlFileName : rmcProcessor.RmhFileName);
+            DataCollection decoded = Decode(UnitFile(fileType == "rml" ? rmcProcessor.RmlFileName : rmcProcessor.RmhFileName));
             var selected = new DataCollection();
             selected.AddRangeToCollection(new List<DataEvent> { decoded.FindDataEventDateTime(Day1.AddSeconds(-5)) });
             selected.ProcessCollection();

@@ -225,9 +225,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             if (log.Count > 0)
             {
                 string fullPath = log[0].Item2;
-                // "C:\data\case1.rml" becomes "case1.rml". With no backslash, LastIndexOf gives
-                // -1, so the whole string is kept.
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOf("\\") + 1, fullPath.Length - fullPath.LastIndexOf("\\") - 1);
+                // "C:\data\case1.rml" (or Mono's "/data/case1.rml") becomes "case1.rml". With no
+                // separator, LastIndexOfAny gives -1, so the whole string is kept.
+                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 rmlFileName = strippedFile;
                 return;
             }
@@ -242,7 +242,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             if (history.Count > 0)
             {
                 string fullPath = history[0].Item2;
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOf("\\") + 1, fullPath.Length - fullPath.LastIndexOf("\\") - 1);
+                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 rmhFileName = strippedFile;
                 return;
             }
@@ -257,7 +257,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 // The indexer throws KeyNotFoundException if the key is absent, leaving the name
                 // empty.
                 string fullPath = rmc.GetBasic()["File_name"];
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOf("\\") + 1, fullPath.Length - fullPath.LastIndexOf("\\") - 1);
+                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 rmcFileName = strippedFile;
             }
             catch (Exception)
