@@ -1116,7 +1116,7 @@ namespace NorleNor.ArmCore
 
                 int payloadLength1 = -1;
                 if (index >= 0 && System.Linq.Enumerable.Count(data) - index > index + 3)
-                    payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 2;
+                    payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 3;
 
                 if (payloadLength1 >= 0 && index + 5 + payloadLength1 <= data.Length)
                 {

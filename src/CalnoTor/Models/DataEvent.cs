@@ -314,7 +314,7 @@ namespace NorleNor.CalnoTor.Models
                     case "BATTERY_UNPLUGGED":
                         method_1List.Add(tag);
                         break;
-                    case "BATTERY_PLUGGED":
+                    case "BATTERY_PLUGGED_IN":
                         method_1List.Add(tag);
                         break;
                 }
