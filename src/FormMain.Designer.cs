@@ -38,6 +38,8 @@ namespace NorleNor
             this.txtAdditionalInfo = new System.Windows.Forms.TextBox();
             this.comboPorts = new System.Windows.Forms.ComboBox();
             this.pictureHelp = new System.Windows.Forms.PictureBox();
+            this.pictureExplorer = new System.Windows.Forms.PictureBox();
+            this.btnExit = new System.Windows.Forms.Button();
             this.tabControl = new System.Windows.Forms.TabControl();
             this.tabPageExtract = new System.Windows.Forms.TabPage();
             this.pictureBoxDarkenExtract = new System.Windows.Forms.PictureBox();
@@ -89,6 +91,7 @@ namespace NorleNor
             ((System.ComponentModel.ISupportInitialize)(this.pictureTitle)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureRefresh)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureHelp)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureExplorer)).BeginInit();
             this.tabControl.SuspendLayout();
             this.tabPageExtract.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDarkenExtract)).BeginInit();
@@ -326,6 +329,28 @@ namespace NorleNor
             this.pictureHelp.TabStop = false;
             this.pictureHelp.Click += new System.EventHandler(this.pictureHelp_Click);
             // 
+            // pictureExplorer
+            // 
+            this.pictureExplorer.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.pictureExplorer.Image = global::NorleNor.Properties.Resources.NorleNorExplorer;
+            this.pictureExplorer.Location = new System.Drawing.Point(30, 460);
+            this.pictureExplorer.Name = "pictureExplorer";
+            this.pictureExplorer.Size = new System.Drawing.Size(32, 32);
+            this.pictureExplorer.TabStop = false;
+            this.pictureExplorer.Click += new System.EventHandler(this.pictureExplorer_Click);
+            // 
+            // btnExit
+            // 
+            this.btnExit.BackColor = System.Drawing.SystemColors.ButtonFace;
+            this.btnExit.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnExit.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((byte)(0)));
+            this.btnExit.ForeColor = System.Drawing.Color.Black;
+            this.btnExit.Location = new System.Drawing.Point(400, 3);
+            this.btnExit.Name = "btnExit";
+            this.btnExit.Size = new System.Drawing.Size(60, 24);
+            this.btnExit.Text = "Exit";
+            this.btnExit.Click += new System.EventHandler(this.btnExit_Click);
+            // 
             // tabControl
             // 
             this.tabControl.Appearance = System.Windows.Forms.TabAppearance.FlatButtons;
@@ -355,6 +380,7 @@ namespace NorleNor
             this.tabPageExtract.Controls.Add(this.pictureBoxDarkenExtract);
             this.tabPageExtract.Controls.Add(this.lblActiveArmComport);
             this.tabPageExtract.Controls.Add(this.listARMFiles);
+            this.tabPageExtract.Controls.Add(this.pictureExplorer);
             this.tabPageExtract.Controls.Add(this.comboPorts);
             this.tabPageExtract.Controls.Add(this.downloadProgressBar);
             this.tabPageExtract.Controls.Add(this.chkConfig);
@@ -887,6 +913,7 @@ namespace NorleNor
             this.panelConfigurationControls.Controls.Add(this.checkBoxRmhOnly);
             this.panelConfigurationControls.Controls.Add(this.pictureConfigurationSettings);
             this.panelConfigurationControls.Controls.Add(this.pictureHelp);
+            this.panelConfigurationControls.Controls.Add(this.btnExit);
             this.panelConfigurationControls.Location = new System.Drawing.Point(168, 3);
             this.panelConfigurationControls.Name = "panelConfigurationControls";
             this.panelConfigurationControls.Size = new System.Drawing.Size(537, 30);
@@ -974,6 +1001,7 @@ namespace NorleNor
             ((System.ComponentModel.ISupportInitialize)(this.pictureTitle)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureRefresh)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureHelp)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureExplorer)).EndInit();
             this.tabControl.ResumeLayout(false);
             this.tabPageExtract.ResumeLayout(false);
             this.tabPageExtract.PerformLayout();
@@ -1023,6 +1051,8 @@ namespace NorleNor
         private System.Windows.Forms.TextBox txtAdditionalInfo;
         private System.Windows.Forms.ComboBox comboPorts;
         private System.Windows.Forms.PictureBox pictureHelp;
+        private System.Windows.Forms.PictureBox pictureExplorer;
+        private System.Windows.Forms.Button btnExit;
         private System.Windows.Forms.TabControl tabControl;
         private System.Windows.Forms.TabPage tabPageExtract;
         private System.Windows.Forms.TabPage tabPageReport;
