@@ -79,6 +79,21 @@ namespace NorleNor.Tests
         }
 
         [Fact]
+        public void AUnitsFolderPutsItsSerialNumberInTheUnitList()
+        {
+            string rmc;
+            LoadRmc(out rmc);
+            Directory.CreateDirectory(Path.Combine(folder, "Reports"));
+            var form = FormatterServices.GetUninitializedObject(typeof(FormMain));
+            var units = new System.ComponentModel.BindingList<string>();
+            typeof(FormMain).GetField("reportArmSnList", Private).SetValue(form, units);
+
+            typeof(FormMain).GetMethod("DirSearch", Private).Invoke(form, new object[] { folder });
+
+            Assert.Equal(new[] { "35001234" }, units);
+        }
+
+        [Fact]
         public void HistoryEventsJoinTheLogOnesOnceEach()
         {
             string rmc;
