@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -13,10 +12,9 @@ namespace ArmUnit
     public static class Program
     {
         private const string Usage =
-            "usage: ArmUnit.exe [--serial N] [--name NAME] [--charge PERCENT] [--clock-offset SECONDS]\n" +
-            "                   [--base-date YYYY-MM-DD] [--block BYTES] [--definitions XML] [--log FILE]\n" +
-            "                   [--pid-file FILE] [--dump DIR] [--args-file FILE]\n" +
-            "Speaks the unit's protocol on stdin/stdout. --dump writes the .rml/.rmh streams to DIR and exits.";
+            "usage: ArmUnit.exe [--serial N] [--name NAME] [--charge PERCENT] [--definitions XML] [--log FILE]\n" +
+            "                   [--pid-file FILE] [--args-file FILE]\n" +
+            "Speaks the unit's protocol on stdin/stdout.";
 
         public static int Main(string[] args)
         {
@@ -35,16 +33,12 @@ namespace ArmUnit
             UnitLog.Open(Option(options, "log", "/tmp/arm-unit/arm-unit.log"));
             uint serial = uint.Parse(Option(options, "serial", "40123"));
             int charge = int.Parse(Option(options, "charge", "85"));
-            int clockOffset = int.Parse(Option(options, "clock-offset", "-95"));
-            int block = int.Parse(Option(options, "block", "256"));
-            UnitMemory unit = new UnitMemory(serial, Option(options, "name", "Medic 7"), charge, clockOffset);
+            UnitMemory unit = new UnitMemory(serial, Option(options, "name", "Medic 7"), charge, -95);
 
-            DateTime baseDate = options.ContainsKey("base-date")
-                ? DateTime.ParseExact(options["base-date"], "yyyy-MM-dd", CultureInfo.InvariantCulture)
-                : unit.Clock.Date.AddDays(-3);
+            DateTime baseDate = unit.Clock.Date.AddDays(-3);
             uint startTally = 148230 + serial % 1000;
             unit.MotorTally = startTally;
-            Record(unit, Option(options, "definitions", DefaultDefinitions()), baseDate);
+            Record(unit, Option(options, "definitions", "RecordedDataDefinition.xml"), baseDate);
 
             UnitLog.Write("START serial {0}, name '{1}', clock {2:yyyy-MM-dd HH:mm:ss}, battery {3} %, mode {4}, streaming {5}, " +
                 "tally {6}, log {7} bytes (pointers {8}..{9}), history {10} bytes",
@@ -52,20 +46,12 @@ namespace ArmUnit
                 unit.Streaming ? "on" : "off", unit.MotorTally, unit.LogStream.Length, unit.LogReadPointer, unit.LogWritePointer,
                 unit.HistoryStream.Length);
 
-            if (options.ContainsKey("dump"))
-            {
-                Directory.CreateDirectory(options["dump"]);
-                File.WriteAllBytes(Path.Combine(options["dump"], serial + ".rml"), unit.LogStream);
-                File.WriteAllBytes(Path.Combine(options["dump"], serial + ".rmh"), unit.HistoryStream);
-                Console.WriteLine("wrote {0} and {1} bytes to {2}", unit.LogStream.Length, unit.HistoryStream.Length, options["dump"]);
-                return 0;
-            }
             if (options.ContainsKey("pid-file"))
             {
                 File.WriteAllText(options["pid-file"], Process.GetCurrentProcess().Id + "\n");
             }
 
-            Serve(new Requests(unit, block));
+            Serve(new Requests(unit, 256));
             UnitLog.Write("STOP  mode {0}, streaming {1}, name '{2}', clock {3:yyyy-MM-dd HH:mm:ss}",
                 unit.MaintenanceMode ? "maintenance" : "normal", unit.Streaming ? "on" : "off", unit.DeviceName, unit.Clock);
             return 0;
@@ -119,22 +105,6 @@ namespace ArmUnit
             {
                 UnitLog.Write("WARNING the definitions lack {0}: those records are left out", string.Join(", ", encoder.Missing));
             }
-        }
-
-        private static string DefaultDefinitions()
-        {
-            // The repository's src/, found upward from stubs/build/ArmUnit/.
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            for (int i = 0; i < 6 && folder != null; i++)
-            {
-                string candidate = Path.Combine(folder, "src", "CalnoTor", "Helpers", "RecordedDataDefinition.xml");
-                if (File.Exists(candidate))
-                {
-                    return candidate;
-                }
-                folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            return "RecordedDataDefinition.xml";
         }
 
         private static Dictionary<string, string> ParseOptions(string[] args)

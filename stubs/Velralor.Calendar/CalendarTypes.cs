@@ -163,8 +163,8 @@ namespace Velralor.Calendar
         public Color BackColor1 { get; set; } = SystemColors.ActiveCaption;
         public Color TextColor { get; set; } = SystemColors.ActiveCaptionText;
         public Font Font { get; set; } = Control.DefaultFont;
-        /// <summary>When true, arrows at both ends of the header move a month back or on.</summary>
-        public bool MonthSelectors { get; set; } = true;
+        /// <summary>A design setting the Report tab switches off; this stand-in draws no arrows.</summary>
+        public bool MonthSelectors { get; set; }
     }
 
     public class Footer

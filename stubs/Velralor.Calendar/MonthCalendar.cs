@@ -16,7 +16,6 @@ namespace Velralor.Calendar
         internal const int LastYear = 9998;
         private const int Columns = 7;
         private const int Rows = 6;
-        private const int SelectorWidth = 24;
 
         private List<DateItem> dateItems = new List<DateItem>();
         private List<DateTime> selectedDates = new List<DateTime>();
@@ -68,10 +67,9 @@ namespace Velralor.Calendar
         /// <summary>Whether days of the previous and next month can be clicked (when shown).</summary>
         public bool SelectTrailingDates { get; set; } = true;
         public bool ShowTrailingDates { get; set; } = true;
-        /// <summary>Draws a frame around today's date.</summary>
-        public bool ShowToday { get; set; } = true;
-        /// <summary>Draws today's date under the grid.</summary>
-        public bool ShowFooter { get; set; } = true;
+        /// <summary>Design settings the Report tab switches off; this stand-in draws neither.</summary>
+        public bool ShowToday { get; set; }
+        public bool ShowFooter { get; set; }
 
         /// <summary>
         /// Culture of the month and weekday names and of the first day of the week. The date
@@ -181,13 +179,6 @@ namespace Velralor.Calendar
             return day >= minDate.Date && day <= maxDate.Date;
         }
 
-        private void ShowOtherMonth(int months)
-        {
-            DateTime first = new DateTime(ActiveMonth.Year, ActiveMonth.Month, 1).AddMonths(months);
-            if (first.Year >= FirstYear && first.Year <= LastYear)
-            { ActiveMonth.Set(first.Month, first.Year); }
-        }
-
         private void ClickDay(DateTime day)
         {
             if (SelectionMode == mcSelectionMode.None)
@@ -226,17 +217,12 @@ namespace Velralor.Calendar
             get { return Weekdays.Font.Height + 6; }
         }
 
-        private int FooterHeight
-        {
-            get { return ShowFooter ? Footer.Font.Height + 6 : 0; }
-        }
-
         private RectangleF GridRect
         {
             get
             {
                 int top = HeaderHeight + WeekdaysHeight;
-                return new RectangleF(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - FooterHeight));
+                return new RectangleF(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top));
             }
         }
 
@@ -301,15 +287,6 @@ namespace Velralor.Calendar
             if (e.Button != MouseButtons.Left)
             { return; }
 
-            if (e.Y < HeaderHeight)
-            {
-                if (Header.MonthSelectors && e.X < SelectorWidth)
-                { ShowOtherMonth(-1); }
-                else if (Header.MonthSelectors && e.X >= ClientSize.Width - SelectorWidth)
-                { ShowOtherMonth(1); }
-                return;
-            }
-
             int index = HitTest(e.Location);
             if (index >= 0)
             { ClickDay(FirstCellDate().AddDays(index)); }
@@ -334,7 +311,7 @@ namespace Velralor.Calendar
                 center.Alignment = StringAlignment.Center;
                 center.LineAlignment = StringAlignment.Center;
 
-                // Header: month name and year, with the month selectors if wanted.
+                // Header: month name and year.
                 var headerRect = new Rectangle(0, 0, ClientSize.Width, HeaderHeight);
                 using (var back = new SolidBrush(Header.BackColor1))
                 using (var text = new SolidBrush(Header.TextColor))
@@ -342,11 +319,6 @@ namespace Velralor.Calendar
                     g.FillRectangle(back, headerRect);
                     string title = string.Format("{0} {1}", format.GetMonthName(ActiveMonth.Month), ActiveMonth.Year);
                     g.DrawString(title, Header.Font, text, headerRect, center);
-                    if (Header.MonthSelectors)
-                    {
-                        g.DrawString("<", Header.Font, text, new Rectangle(0, 0, SelectorWidth, headerRect.Height), center);
-                        g.DrawString(">", Header.Font, text, new Rectangle(headerRect.Width - SelectorWidth, 0, SelectorWidth, headerRect.Height), center);
-                    }
                 }
 
                 // Weekday names, starting at the culture's first day of the week.
@@ -381,15 +353,6 @@ namespace Velralor.Calendar
                         List<DateItem> dayItems;
                         items.TryGetValue(day, out dayItems);
                         PaintDay(g, CellRect(index), day, inMonth, index == hoverIndex, dayItems, boldFont);
-                    }
-                }
-
-                if (ShowFooter)
-                {
-                    var footerRect = new RectangleF(0, grid.Bottom, ClientSize.Width, FooterHeight);
-                    using (var text = new SolidBrush(ForeColor))
-                    {
-                        g.DrawString(DateTime.Today.ToString("d", culture), Footer.Font, text, footerRect, center);
                     }
                 }
             }
@@ -450,11 +413,6 @@ namespace Velralor.Calendar
             {
                 using (var pen = new Pen(border))
                 { g.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height); }
-            }
-            if (ShowToday && day == DateTime.Today)
-            {
-                using (var pen = new Pen(Color.Firebrick))
-                { g.DrawRectangle(pen, rect.X + 1, rect.Y + 1, rect.Width - 2, rect.Height - 2); }
             }
 
             Color dateColor = inMonth && IsInRange(day) ? ForeColor : SystemColors.GrayText;
