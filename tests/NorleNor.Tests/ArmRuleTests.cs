@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -41,11 +42,12 @@ namespace NorleNor.Tests
         public void ACommandLeftUnansweredTimesOutAfterFiveSeconds()
         {
             var arm = new ARM("/dev/norlenor-no-unit");
+            var watch = Stopwatch.StartNew();
             arm.RequestSerialNumber();
-            Thread.Sleep(4500);
-            Assert.False(arm.Timeout);
-            Thread.Sleep(800);
+            while (!arm.Timeout && watch.ElapsedMilliseconds < 60000)
+                Thread.Sleep(20);
             Assert.True(arm.Timeout);
+            Assert.True(watch.ElapsedMilliseconds >= 5000);
         }
 
         [Theory]

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using Communication;
 using NorleNor.ArmCore;
@@ -108,6 +110,16 @@ namespace NorleNor.Tests
             Assert.Equal("2.14", arm.UnitSoftwareVersion);
             Assert.Equal("1.03", arm.UnitBootloaderVersion);
             Assert.Equal("Medic 7", arm.DeviceName);
+        }
+
+        [Fact]
+        public void OnlyTheTtyThatTheMakersByIdLinkNamesIsListed()
+        {
+            var form = (FormMain)FormatterServices.GetUninitializedObject(typeof(FormMain));
+            List<string> ports = form.GetFriendlyPortNames();
+            Assert.Contains(ArmUnit.Tty, ports);
+            // As many ports as the maker's links: ttyS* and the like stay out.
+            Assert.Equal(Directory.GetFiles("/dev/serial/by-id", "*Velralor*").Length, ports.Count);
         }
 
         [Fact]

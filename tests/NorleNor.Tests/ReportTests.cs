@@ -150,7 +150,8 @@ namespace NorleNor.Tests
             var report = new ViewModelReport(rmcProcessor, processor, eventId, reports);
 
             Assert.StartsWith(Path.Combine(reports, "35001234"), Path.GetFullPath(report.ReportFileName));
-            Assert.Contains(eventId, Path.GetFileName(report.ReportFileName));
+            DateTime start = fileType == "rml" ? ((RmlDataReportProcessor)processor).EventStartDate : ((RmhDataReportProcessor)processor).EventStartDate;
+            Assert.StartsWith(string.Format("{0:yyyy-MM-ddTHHmmss}_{1}_", start, eventId == "" ? start.ToString("yyyy-MM-dd") : eventId), Path.GetFileName(report.ReportFileName));
             Assert.True(new FileInfo(report.ReportFileName).Length > 10000);
         }
     }
