@@ -8,7 +8,8 @@ namespace ArmUnit
 {
     /// <summary>
     /// Splits the incoming bytes into frames (0x21/0x3F, command, length LE, payload, CRC16 low
-    /// byte first) and answers each from the unit's memory. See ../../shared/device-protocol.md.
+    /// byte first) and answers each from the unit's memory, as src/ArmCore and src/Communication
+    /// send and read them.
     /// </summary>
     public class Requests
     {
@@ -126,7 +127,7 @@ namespace ArmUnit
                 case 0x10:
                     return ModeRequest(set, selector);
                 case 0x13:
-                    return StreamRequest(set, selector);
+                    return StreamRequest(selector);
                 case 0x02:
                     return set ? SetConfig(payload) : GetConfig(selector);
                 case 0x28:
@@ -189,12 +190,8 @@ namespace ArmUnit
             return maintenance ? "maintenance" : "normal";
         }
 
-        private byte[] StreamRequest(bool set, byte value)
+        private byte[] StreamRequest(byte value)
         {
-            if (!set)
-            {
-                return Frames.Reply(0x13, new byte[] { (byte)(unit.Streaming ? 1 : 0) });
-            }
             bool on = value == 1;
             UnitLog.Write("STREAMING {0} -> {1}", unit.Streaming ? "on" : "off", on ? "on" : "off");
             unit.Streaming = on;
@@ -215,7 +212,7 @@ namespace ArmUnit
 
         /// <summary>
         /// Payload: slot, data, CRC16 (seed 0) of slot and data, low byte first. Only the device
-        /// name (30) and the protocol settings (3) may be written.
+        /// name (30) may be written.
         /// </summary>
         private byte[] SetConfig(byte[] payload)
         {
@@ -237,11 +234,6 @@ namespace ArmUnit
                 string old = unit.DeviceName;
                 unit.ConfigSlots[slot] = data;
                 UnitLog.Write("NAME '{0}' -> '{1}'", old, unit.DeviceName);
-            }
-            else if (slot == UnitMemory.SlotProtocol && data.Length == unit.ConfigSlots[slot].Length)
-            {
-                UnitLog.Write("PROTOCOL {0} -> {1}", UnitLog.Hex(unit.ConfigSlots[slot]), UnitLog.Hex(data));
-                unit.ConfigSlots[slot] = data;
             }
             else
             {

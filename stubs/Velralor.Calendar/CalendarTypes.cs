@@ -10,8 +10,7 @@ namespace Velralor.Calendar
     public enum mcSelectionMode
     {
         None,
-        One,
-        Multiple
+        One
     }
 
     /// <summary>
@@ -19,10 +18,7 @@ namespace Velralor.Calendar
     /// </summary>
     public enum mcExtendedSelectionKey
     {
-        None,
-        Ctrl,
-        Shift,
-        Alt
+        None
     }
 
     /// <summary>
@@ -30,15 +26,8 @@ namespace Velralor.Calendar
     /// </summary>
     public enum mcItemAlign
     {
-        TopLeft,
-        TopCenter,
         TopRight,
-        CenterLeft,
-        Center,
-        CenterRight,
-        BottomLeft,
-        BottomCenter,
-        BottomRight
+        Center
     }
 
     /// <summary>
@@ -63,14 +52,6 @@ namespace Velralor.Calendar
 
     public class MonthChangedEventArgs : EventArgs
     {
-        public int Month { get; private set; }
-        public int Year { get; private set; }
-
-        public MonthChangedEventArgs(int month, int year)
-        {
-            Month = month;
-            Year = year;
-        }
     }
 
     /// <summary>
@@ -88,18 +69,11 @@ namespace Velralor.Calendar
     }
 
     /// <summary>
-    /// Date is a short date string of the current culture. Setting Cancel in a "Before" event
-    /// stops the change.
+    /// Setting Cancel in a "Before" event stops the change.
     /// </summary>
     public class DayStateChangedEventArgs : EventArgs
     {
-        public string Date { get; private set; }
         public bool Cancel { get; set; }
-
-        public DayStateChangedEventArgs(string date)
-        {
-            Date = date;
-        }
     }
 
     /// <summary>

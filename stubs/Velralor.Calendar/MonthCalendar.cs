@@ -156,7 +156,7 @@ namespace Velralor.Calendar
         {
             hoverIndex = -1;
             Invalidate();
-            OnMonthChanged(new MonthChangedEventArgs(ActiveMonth.Month, ActiveMonth.Year));
+            OnMonthChanged(new MonthChangedEventArgs());
         }
 
         protected virtual void OnMonthChanged(MonthChangedEventArgs e)
@@ -186,7 +186,7 @@ namespace Velralor.Calendar
 
             if (selectedDates.Contains(day))
             {
-                var args = new DayStateChangedEventArgs(day.ToShortDateString());
+                var args = new DayStateChangedEventArgs();
                 OnBeforeDayDeselected(args);
                 if (!args.Cancel)
                 {
