@@ -2937,8 +2937,12 @@ namespace NorleNor
                 {
                     string directoryPath = Path.GetDirectoryName(filepath);
                     string fileNameRelative = Path.GetFileName(filepath);
-                    // "/select," opens Explorer with the report file highlighted.
-                    System.Diagnostics.Process.Start("explorer.exe", "/select, " + filepath);
+                    // "/select," opens Explorer with the report file highlighted. Mono would split
+                    // that command line and strip its backslashes, so there the folder is opened.
+                    if (Type.GetType("Mono.Runtime") != null)
+                        Program.OpenWithShell(directoryPath);
+                    else
+                        System.Diagnostics.Process.Start("explorer.exe", "/select, " + filepath);
                 }
                 catch (Exception ex)
                 {
