@@ -42,6 +42,19 @@ namespace NorleNor.Tests
         }
 
         [Fact]
+        public void AnEventKeepsItsRunCountWithoutATallyItsLastPointAndItsBatteryInsertion()
+        {
+            var dataEvent = DecodeOne(new RecordFiles().Time("TIMESTAMP", Start.AddSeconds(-2)).Time("STARTUP", Start)
+                .Time("RUN_CONTINUOUS", Start.AddSeconds(1)).Time("TIMESTAMP", Start.AddSeconds(2)).Value("STROKE_DEPTH", 500)
+                .Time("TIMESTAMP", Start.AddSeconds(3)).Value("STROKE_DEPTH", 510).Time("BATTERY_PLUGGED_IN", Start.AddSeconds(5))
+                .Value("COMPRESSIONS", 2).Time("UNIT_SHUT_DOWN", Start.AddSeconds(10)));
+
+            Assert.Equal(2L, dataEvent.compressionsCt);
+            Assert.Equal(new[] { Start.AddSeconds(2), Start.AddSeconds(3) }, dataEvent.FormatGraphData().Select(p => p.timestamp));
+            Assert.Contains(dataEvent.historyDataPoints, p => p.Item2 == "BATTERY_PLUGGED_IN");
+        }
+
+        [Fact]
         public void ErrorsAreLookedUpByModuleAndCodeWithTheModuleAsFallback()
         {
             var dataEvent = DecodeOne(new RecordFiles().Time("TIMESTAMP", Start.AddSeconds(-2)).Time("STARTUP", Start)
@@ -56,6 +69,7 @@ namespace NorleNor.Tests
             Assert.Equal("MODULE (BATTERY)  RAW CODE (209) ", errors[1].error);
             Assert.Equal("MODULE NOT FOUND (31)", errors[2].moduleName);
             Assert.True(dataEvent.errors.Exists(e => e.severity == 1));
+            Assert.NotEqual(RecordFiles.Def.GetErrorKey(1, 23), RecordFiles.Def.GetErrorKey(12, 3));
         }
 
         [Fact]

@@ -8,6 +8,10 @@ using NorleNor.CalnoTor.Helpers;
 using NorleNor.CalnoTor.Helpers.DataProcessors;
 using NorleNor.CalnoTor.Models;
 using NorleNor.CalnoTor.ViewModels;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using OxyPlot;
+using OxyPlot.Annotations;
 using Xunit;
 
 namespace NorleNor.Tests
@@ -43,6 +47,25 @@ namespace NorleNor.Tests
         }
 
         static Definitions RecordedDataDefinition { get { return RecordFiles.Def; } }
+
+        static DataCollection Select(string file)
+        {
+            var selected = new DataCollection();
+            selected.AddRangeToCollection(Decode(file).ReturnArmDataList());
+            selected.ProcessCollection();
+            return selected;
+        }
+
+        static IEnumerable<Row> Rows(ViewModelReport report)
+        {
+            var document = (Document)typeof(ViewModelReport).GetField("document", Private).GetValue(report);
+            return document.Sections.Cast<Section>().SelectMany(s => s.Elements.OfType<Table>()).SelectMany(t => t.Rows.Cast<Row>());
+        }
+
+        static string Text(Cell cell)
+        {
+            return string.Concat(cell.Elements.OfType<Paragraph>().SelectMany(p => p.Elements.OfType<Text>()).Select(t => t.Content));
+        }
 
         /// <summary>The unit's folder holds the companions the .rmc names, as FormMain looks them up.</summary>
         string UnitFile(string name)
@@ -153,6 +176,38 @@ namespace NorleNor.Tests
             DateTime start = fileType == "rml" ? ((RmlDataReportProcessor)processor).EventStartDate : ((RmhDataReportProcessor)processor).EventStartDate;
             Assert.StartsWith(string.Format("{0:yyyy-MM-ddTHHmmss}_{1}_", start, eventId == "" ? start.ToString("yyyy-MM-dd") : eventId), Path.GetFileName(report.ReportFileName));
             Assert.True(new FileInfo(report.ReportFileName).Length > 10000);
+        }
+
+        [Fact]
+        public void ABatteryChangeListsBothBatteriesWithOneFormOfSerialNumber()
+        {
+            string rmc;
+            var rmcProcessor = LoadRmc(out rmc);
+            string file = UnitFile("battery.rml");
+            File.WriteAllBytes(file, new RecordFiles().Time("TIMESTAMP", Day1.AddSeconds(-5)).Time("STARTUP", Day1)
+                .Value("BATTID", 123).Value("BATTERY_CHARGE", 80, 1).Time("BATTERY_UNPLUGGED", Day1.AddSeconds(5))
+                .Time("BATTERY_PLUGGED_IN", Day1.AddSeconds(9)).Value("BATTID", 456).Time("UNIT_SHUT_DOWN", Day1.AddSeconds(20)).Bytes);
+
+            var report = new ViewModelReport(rmcProcessor, new RmlDataReportProcessor(Select(file), false, TimeSpan.Zero), "", Path.Combine(folder, "Reports"));
+
+            var serials = Rows(report).Where(r => Text(r.Cells[1]) == "BATTERY SERIAL NUMBER").Select(r => Text(r.Cells[2]));
+            Assert.Equal(new[] { "550000123", "550000123", "550000456", "550000456" }, serials);
+        }
+
+        [Fact]
+        public void TheLegendColoursMatchThePlotsAndAHistoryEndingInARunCountsIt()
+        {
+            var legend = new RmhDataReportProcessor().GenerateTimeChartLegend().Annotations.OfType<LineAnnotation>().ToList();
+            Assert.Equal(OxyColors.Green, legend.Single(a => a.Text == "ON").Color);
+            Assert.Equal(OxyColors.Red, legend.Single(a => a.Text == "OFF").Color);
+
+            // The unit stopped while compressing: no pause or shut down follows the run.
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "run.rmh");
+            File.WriteAllBytes(file, new RecordFiles().Time("TIMESTAMP", Day1.AddSeconds(-5)).Time("STARTUP", Day1)
+                .Value("COMPRESSIONS_TALLY", 1000, 4).Time("RUN_CONTINUOUS", Day1.AddSeconds(10))
+                .Value("COMPRESSIONS_TALLY", 1050, 4).Value("COMPRESSIONS", 50).Bytes);
+            Assert.Equal(50, new RmhDataReportProcessor(Select(file), false, TimeSpan.Zero).totalCompressionCount);
         }
     }
 }

@@ -186,7 +186,7 @@ namespace NorleNor.CalnoTor.Helpers
 
                             Tag.dataType = DefineData.dataType;
 
-                            if (DefineData.dataUnit != null || DefineData.dataUnit != "")
+                            if (DefineData.dataUnit != null && DefineData.dataUnit != "")
                             {
                                 Tag.dataUnit = DefineData.dataUnit;
                             }

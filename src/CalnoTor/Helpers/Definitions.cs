@@ -85,6 +85,11 @@ namespace NorleNor.CalnoTor.Helpers
                     // Definitions aren't loaded; therefore we quit the application.
                     Environment.Exit(1);
                 }
+                dialog.Dispose();
+            }
+            if (stream != null)
+            {
+                stream.Dispose();
             }
             // Without a VelralorData root all three tables stay empty and no error is raised.
             XmlNode root = doc.SelectSingleNode("VelralorData");
@@ -156,9 +161,8 @@ namespace NorleNor.CalnoTor.Helpers
                 {
                     foreach (XmlNode node in configRoot.ChildNodes)
                     {
-                        // This is a substring test: any element whose name appears anywhere in an
-                        // entry's Type matches, not only an exact name.
-                        if (entry.Value.DataType.Contains(node.Name))
+                        // Only an element whose name is the entry's Type matches.
+                        if (entry.Value.DataType == node.Name)
                         {
 
                             string tag = "";
@@ -203,8 +207,8 @@ namespace NorleNor.CalnoTor.Helpers
                             }
                             // The key is element name plus offset, e.g. offset 12 gives "Name-12".
                             // The same element matched by two entries, or two same-named elements
-                            // with one offset, makes Add throw.
-                            dupConfigDataTypeDef.Add(node.Name + string.Format("-{0}",offset), new RmcDataDefinition(tag, type, size, offset));
+                            // with one offset, keeps one entry.
+                            dupConfigDataTypeDef[node.Name + string.Format("-{0}",offset)] = new RmcDataDefinition(tag, type, size, offset);
                         }
                     }
                 }
@@ -334,9 +338,9 @@ namespace NorleNor.CalnoTor.Helpers
         /// </summary>
         public int GetErrorKey(int moduleCode, int errorCode)
         {
-            // Decimal digits are joined, e.g. module 3 and error 5 give 35. Pairs such as (1, 23)
-            // and (12, 3) both give 123 and share one entry.
-            int expectedKey = Convert.ToInt32(String.Format("{0}{1}", moduleCode.ToString(), errorCode.ToString()));
+            // The module code goes above the 16 bits of the error code, e.g. module 3 and error 5
+            // give 0x30005, so (1, 23) and (12, 3) keep apart.
+            int expectedKey = (moduleCode << 16) + errorCode;
             return expectedKey;
         }
         
@@ -395,7 +399,7 @@ namespace NorleNor.CalnoTor.Helpers
                         {
 
                             // Falls back to the module's entry with error value 0, e.g. module 3
-                            // looks up key 30, and shows the raw value in hex.
+                            // looks up key 0x30000, and shows the raw value in hex.
                             expectedKey = GetErrorKey((int)moduleCode, 0);
 
                             if (velralorErrorTypeDef.ContainsKey(expectedKey))

@@ -116,7 +116,7 @@ namespace NorleNor.CalnoTor.Models
         }
 
         /// <summary>
-        /// Each event is compared with the last date added, and only by day of month. Order the
+        /// Each event is compared with the last date added, by its calendar date. Order the
         /// collection by date first to get one entry per day. Events that start at
         /// DateTime.MaxValue are skipped.
         /// </summary>
@@ -126,7 +126,7 @@ namespace NorleNor.CalnoTor.Models
             DateTime date = DateTime.MinValue;
             foreach (DataEvent de in dataCollection)
             {
-                if (de.startEventDate.Day != date.Day)
+                if (de.startEventDate.Date != date.Date)
                 {
                     if (de.startEventDate != DateTime.MaxValue)
                     {
@@ -233,6 +233,7 @@ namespace NorleNor.CalnoTor.Models
 
         public List<DataPoint> FormatGraphData()
         {
+            dataPoints.Clear();
             foreach (DataEvent _dataEvent in dataCollection)
             {
                 if (_dataEvent.graphDataFormatted == false)
@@ -250,6 +251,7 @@ namespace NorleNor.CalnoTor.Models
 
         public List<Tuple<DateTime, String, Double>> FormatGraphHistoryData()
         {
+            historyDataPoints.Clear();
             foreach (DataEvent _dataEvent in dataCollection)
             {
                 historyDataPoints.AddRange(_dataEvent.historyDataPoints);

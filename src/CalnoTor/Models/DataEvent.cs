@@ -154,9 +154,10 @@ namespace NorleNor.CalnoTor.Models
             //RML
             entry = new DataTag("COMPRESSIONS_TALLY");
             entry.dataType = "decimal";
-            Int64 sum_count2 = 0;
+            Int64 sum_count2 = sum_count;
             // RML data carries a running COMPRESSIONS_TALLY, so this event's count is the last
-            // tally minus the first. For example, 1350 - 1200 = 150.
+            // tally minus the first. For example, 1350 - 1200 = 150. Without a tally tag the sum
+            // stands.
             if (TagList.Exists(dP => dP.dataName == entry.dataName))
                 sum_count2 = TagList.FindLast(dP => dP.dataName == entry.dataName).GetDataValue() - TagList.Find(dP => dP.dataName == entry.dataName).GetDataValue();
             // When the two results differ, the tally difference is returned. The sum is returned
@@ -883,6 +884,9 @@ namespace NorleNor.CalnoTor.Models
                             break;
                     }
                 }
+                // The point after the last TIMESTAMP tag is stored too.
+                if (tempDP.timestamp != DateTime.MinValue)
+                    dataPoints.Add(tempDP);
             }
             // Points holding only events stay in dataPoints but are left out of the returned list.
             return dataPoints.Where(z => z.ContainsNumericalData).ToList();

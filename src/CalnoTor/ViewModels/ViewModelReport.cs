@@ -236,12 +236,12 @@ namespace NorleNor.CalnoTor.ViewModels
                 {
                     Directory.CreateDirectory(folderLoc);
                 }
-                // ReportFileName is set only after both the save and the shell open succeed. Any
-                // exception is swallowed below and leaves it empty, so an empty ReportFileName
-                // means no report was recorded.
+                // ReportFileName is set once the save succeeds, before the shell open. Any
+                // exception is swallowed below, so an empty ReportFileName means no report was
+                // written.
                 pdfRenderer.PdfDocument.Save(filename);
-                Program.OpenWithShell(filename);
                 this.reportFileName = filename;
+                Program.OpenWithShell(filename);
             }
             catch
             {
@@ -544,7 +544,7 @@ namespace NorleNor.CalnoTor.ViewModels
                                                 .ToList(); // materialize as a collection
                     for (int i = 0; i < associatedFileNames.Count; i++)
                     {
-                        row.Cells[2].MergeRight = row.Cells.Count;
+                        row.Cells[2].MergeRight = row.Cells.Count - 3;
                         row.Cells[2].AddParagraph(associatedFileNames[i]);
                         // A new row follows every name, so after the loop row is an empty row, and
                         // it becomes the UNIT INFORMATION heading below. Adding another row before
@@ -565,7 +565,7 @@ namespace NorleNor.CalnoTor.ViewModels
             row = table.AddRow();
             row.Cells[1].AddParagraph("Device Name");
             row.Cells[2].AddParagraph(string.Format("{0}", rmc.DeviceName));
-            row.Cells[2].MergeRight = row.Cells.Count;
+            row.Cells[2].MergeRight = row.Cells.Count - 3;
             
             
             row = table.AddRow();
@@ -1149,9 +1149,9 @@ namespace NorleNor.CalnoTor.ViewModels
                 }
 
                 //charge state time check
-                if (tempDateTime.Day != lastDateTime.Day && tempDateTime != DateTime.MinValue)
+                if (tempDateTime.Date != lastDateTime.Date && tempDateTime != DateTime.MinValue)
                 {
-                    // A date heading row is added when the day of month differs from the last
+                    // A date heading row is added when the date differs from the last
                     // timestamped row. Untimed tags are excluded, so they never start a heading.
                     // lastDateTime starts at DateTime.MinValue and only timestamped rows update
                     // it.
@@ -1176,8 +1176,8 @@ namespace NorleNor.CalnoTor.ViewModels
                         {
                             // On a change after an earlier id, the old battery is listed with the
                             // older of the two held charge readings and the new battery with the
-                            // newer one. This reads chargeStateHolder[0] and [1], so it expects
-                            // two readings to have been collected by then.
+                            // newer one. A reading not yet collected leaves its charge row
+                            // without a value.
                             if (lastBattID != "")
                             {
                                 row = table.AddRow();
@@ -1191,7 +1191,7 @@ namespace NorleNor.CalnoTor.ViewModels
                                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                                 row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-                                row.Cells[2].AddParagraph(string.Format("{0}",chargeStateHolder[0]));
+                                row.Cells[2].AddParagraph(string.Format("{0}",chargeStateHolder.ElementAtOrDefault(0)));
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
                                 row = table.AddRow();
@@ -1205,7 +1205,7 @@ namespace NorleNor.CalnoTor.ViewModels
                                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                                 row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-                                row.Cells[2].AddParagraph(string.Format("{0}", chargeStateHolder[1]));
+                                row.Cells[2].AddParagraph(string.Format("{0}", chargeStateHolder.ElementAtOrDefault(1)));
                                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                                 
                             }
@@ -1328,9 +1328,8 @@ namespace NorleNor.CalnoTor.ViewModels
                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                 row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-                // data is a string, so the D specifier has no effect and the text is appended as
-                // is: "123" prints as 55000123.
-                row.Cells[2].AddParagraph(string.Format("55000{0:D000000}",lastBatID.data));
+                // Built as in the log rows above: "123" prints as 550000123.
+                row.Cells[2].AddParagraph(string.Format("5500{0}", lastBatID.data.PadLeft(5, '0')));
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                 
 

@@ -317,7 +317,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             try
             {
                 var rm = new ResourceManager("NorleNor.Properties.Resources", Assembly.GetExecutingAssembly());
-                Bitmap image = (Bitmap)rm.GetObject(name);
+                using (Bitmap image = (Bitmap)rm.GetObject(name))
                 using (MemoryStream memory = new MemoryStream())
                 {
                     // Saved in the image's own stored format, which is not necessarily PNG.
@@ -411,7 +411,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
 
 
             LineStyle lineStyle = LineStyle.LongDash;
-            OxyColor lineColor = OxyColors.Red;
+            OxyColor lineColor = OxyColors.Green;
 
             plotmodel.Annotations.Add(new LineAnnotation
             {
@@ -425,7 +425,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             });
 
             lineStyle = LineStyle.LongDash;
-            lineColor = OxyColors.Black;
+            lineColor = OxyColors.Red;
 
             plotmodel.Annotations.Add(new LineAnnotation
             {

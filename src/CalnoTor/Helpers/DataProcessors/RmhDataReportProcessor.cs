@@ -290,8 +290,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                     Int32 numPauses = protocolCompressionCount / 30 * 3000; // 30 compressions, 3 seconds.
                     // Integer division drops partial blocks, so 59 protocol compressions count one
                     // 3,000 ms pause. For example, 60,000 ms active with 60 protocol compressions
-                    // gives 60,000 − 60 × 596 + 6,000 = 30,240 ms.
-                    totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 596) + numPauses);
+                    // gives 60,000 − 60 × 594 + 6,000 = 30,360 ms.
+                    totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 594) + numPauses);
                     if (totalTimePaused.TotalMilliseconds < 0){
                         // A negative estimate is clamped to zero, and then _espan is added.
                         totalTimePaused = TimeSpan.Zero;
@@ -381,7 +381,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
             String runAction = "";
             Double runAmount = 0;
             // Rows with the same timestamp and RUN label are summed into one pending run. A
-            // non-RUN row first writes out the pending run, then itself.
+            // non-RUN row first writes out the pending run, then itself, and the end of the rows
+            // writes out the last one.
             foreach (Tuple<DateTime, String, Double> row in _histCompression){
                 if (!row.Item2.Contains("RUN")){
                     if (runTime == DateTime.MinValue){
@@ -421,6 +422,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                     runAction = row.Item2;
                     runAmount = row.Item3;
                 }
+            }
+            if (runTime != DateTime.MinValue){
+                histCsec.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
             }
 
             foreach (Int32 errIndex in errindex){
@@ -557,7 +561,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
             easySeries.Slices.Add(new OxyPlot.Series.PieSlice("Start Compr", (int)totalSum * 0.02) { Fill = colorStartCompression, IsExploded = true });
 
             plotModel1.Series.Add(easySeries);
-            return GenerateGraphAddress(plotModel1, 600, 250);
+            return GenerateGraphAddress(plotModel1, width, height);
         }
         #endregion
     }

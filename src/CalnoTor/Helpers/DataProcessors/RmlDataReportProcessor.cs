@@ -317,10 +317,10 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                     timeLastPointInMilliseconds = compressionbuffer + pauseBuffer;
                                     totalCompressionTimeInMilliseconds += timeLastPointInMilliseconds;
                                     numTotalCompressions += 1;
-                                    // Tests the colour of the series being filled, not
-                                    // currentColor. A series takes its colour only when it is
-                                    // created after a colour change or flushed at a plot change.
-                                    if (compressionDataLogSerie.Color == colorProtocol)
+                                    // Tests currentColor, the type of this compression. The series
+                                    // being filled takes its colour only when it is created after a
+                                    // colour change or flushed at a plot change.
+                                    if (currentColor == colorProtocol)
                                     {
                                         numProtocolCompressions += 1;
                                     }
@@ -627,7 +627,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             pie.Slices.Add(new PieSlice("End Compr", (int)dataPointSum * 0.02) { Fill = colorEndCompression, IsExploded = true });
             pie.Slices.Add(new PieSlice("Start Compr", (int)dataPointSum * 0.02) { Fill = colorStartCompression, IsExploded = true });
             myModel.Series.Add(pie);
-            return GenerateGraphAddress(myModel, 600, 250);
+            return GenerateGraphAddress(myModel, width, height);
         }
     }
 }
