@@ -1018,8 +1018,9 @@ namespace NorleNor.ArmCore
                 }
             }
 
-            // A shorter reply leaves the state unchanged, waiting for more data.
-            if (System.Linq.Enumerable.Count(data) > index + 8)
+            // A shorter reply, or one without the prefix, leaves the state unchanged, waiting for
+            // more data.
+            if (index >= 0 && System.Linq.Enumerable.Count(data) > index + 8)
             {
                 int[] payload = new int[4];
                 int[] tmpData = System.Linq.Enumerable.ToArray(data);
@@ -1115,7 +1116,7 @@ namespace NorleNor.ArmCore
                 }
 
                 int payloadLength1 = -1;
-                if (index >= 0 && System.Linq.Enumerable.Count(data) - index > index + 3)
+                if (index >= 0 && System.Linq.Enumerable.Count(data) > index + 3)
                     payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 3;
 
                 if (payloadLength1 >= 0 && index + 5 + payloadLength1 <= data.Length)

@@ -51,32 +51,71 @@ namespace NorleNor.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ADownloadEndsAtTheEmptyBlockAndIsKeptOnlyWhenTheUnitConfirmsTheEnd(bool confirmed)
+        [InlineData(FileType.rml, true, true)]
+        [InlineData(FileType.rml, false, true)]
+        [InlineData(FileType.rml, true, false)]
+        [InlineData(FileType.rmh, true, true)]
+        public void ADownloadIsKeptOnlyWhenTheUnitConfirmsTheEndAndTheFileIsWritten(FileType fileType, bool confirmed, bool writable)
         {
             string folder = Path.Combine(Path.GetTempPath(), "norlenor-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            var comm = new Comm(new SerialPort("/dev/norlenor-no-unit"));
+            // An open port with no unit on it; the unit's replies are handed in below.
+            var comm = new Comm(new SerialPort("/dev/ptmx"));
             var extract = new ArmExtract();
             extract.InitializeArmExtract(comm, "40555", "", "");
-            extract.RmcFileName = Path.Combine(folder, "40555_1.rmc");
+            string rmc = Path.Combine(folder, writable ? "" : "gone", "40555_1.rmc");
+            extract.RmcFileName = rmc;
             int[] log = Enumerable.Range(0, 30).Select(i => (i * 7) & 0xFF).ToArray();
+            int end = fileType == FileType.rml ? 0x0C : 0x0B;
+            var pointers = fileType == FileType.rml
+                ? new[] { Frame(0x21, 0x28, 0x07, 0x00, 0x01, 0x1E, 0x04, 0x00, 0x00), Frame(0x21, 0x28, 0x07, 0x00, 0x02, 0x00, 0x04, 0x00, 0x00) }
+                : new[] { Frame(0x21, 0x28, 0x07, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00) };
 
-            extract.DownloadFile(FileType.rml);
-            comm.DataReceived(Frame(0x21, 0x28, 0x07, 0x00, 0x01, 0x1E, 0x04, 0x00, 0x00));
-            comm.DataReceived(Frame(0x21, 0x28, 0x07, 0x00, 0x02, 0x00, 0x04, 0x00, 0x00));
-            comm.DataReceived(Frame(0x21, 0x0C, 0x00, 0x00));
+            extract.DownloadFile(fileType);
+            foreach (var pointer in pointers)
+            {
+                // The reply's first part arrives on its own, after two stray values.
+                comm.DataReceived(new List<int> { 0x00, 0x00 }.Concat(pointer.Take(7)).ToList());
+                comm.DataReceived(pointer);
+            }
+            comm.DataReceived(Frame(0x21, end, 0x00, 0x00));
             comm.DataReceived(Frame(new[] { 0x21, 0x0D, log.Length, 0x00 }.Concat(log).ToArray()));
             comm.DataReceived(Frame(0x21, 0x0D, 0x00, 0x00));
-            comm.DataReceived(confirmed ? Frame(0x21, 0x0C, 0x00, 0x00) : Frame(0x21, 0x0B, 0x00, 0x00));
+            // Unconfirmed: the history's end reply to the log's end request.
+            comm.DataReceived(Frame(0x21, confirmed ? end : 0x0B, 0x00, 0x00));
 
-            string rml = Path.Combine(folder, "40555_1.rml");
-            Assert.Equal(confirmed, extract.ExtractSuccess);
-            Assert.Equal(confirmed, File.Exists(rml));
-            if (confirmed)
-                Assert.Equal(log, File.ReadAllBytes(rml).Select(b => (int)b));
+            string file = Path.ChangeExtension(rmc, fileType.ToString());
+            bool kept = confirmed && writable;
+            Assert.Equal(kept, extract.ExtractSuccess);
+            Assert.Equal(kept, File.Exists(file));
+            if (kept)
+                Assert.Equal(log, File.ReadAllBytes(file).Select(b => (int)b));
+            else
+            {
+                var watch = Stopwatch.StartNew();
+                while (!extract.ExtractTimeout && watch.ElapsedMilliseconds < 10000)
+                    Thread.Sleep(50);
+                Assert.True(watch.ElapsedMilliseconds < 10000);
+            }
+            comm.ClosePort();
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void DateTimeAndBootloaderRepliesAreReadFromTheirPrefix()
+        {
+            var context = new ArmCommandContext();
+            context.armCommand = new ArmDateTime(context);
+            context.ProcessData(Frame(0x3F, 0x05, 0x04, 0x00, 0x10, 0x20, 0x30, 0x40).ToArray());
+            Assert.IsType<ArmDateTime>(context.armCommand);
+            Assert.Equal("", context.unitTime);
+
+            // The bootloader reply follows the 8 values of a ping echo.
+            context.armCommand = new ArmBootLoaderVersion(context);
+            context.ProcessData(Frame(CONSTANTS.CMD_PING_RESPONSE.Select(b => (int)b).ToArray())
+                .Concat(Frame(0x21, 0x28, 0x07, 0x00, 0x0D, '1', '.', '0', '3')).ToArray());
+            Assert.IsType<NorleNor.ArmCore.Idle>(context.armCommand);
+            Assert.Equal("1.03", context.ArmBootVersion);
         }
     }
 }

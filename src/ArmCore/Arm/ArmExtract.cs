@@ -24,9 +24,9 @@ namespace NorleNor.ArmCore.Arm
         {
             get
             {
-                // This getter has a side effect. The first read that sees ProcessingFile also
-                // stops listening to the port.
-                if (this.download.State.GetType().Equals(typeof(ProcessingFile)))
+                // This getter has a side effect. The first read that sees ProcessingFile with its
+                // file written also stops listening to the port.
+                if (this.download.State.GetType().Equals(typeof(ProcessingFile)) && this.download.data_extract_success)
                 {
                     this.serialport.DataReceived -= new Action<List<int>>(this.ProcessData);
                     return true;
@@ -41,12 +41,12 @@ namespace NorleNor.ArmCore.Arm
             get
             {
                 // Counts time since the last reply or restart. Past 5000 ms outside
-                // ProcessingFile, the download drops to Idle and the handler is removed. In
-                // ProcessingFile the watch restarts, so a finished download never reports a
-                // timeout.
+                // ProcessingFile, or when its file could not be written, the download drops to
+                // Idle and the handler is removed. In ProcessingFile the watch restarts, so a
+                // finished download never reports a timeout.
                 if (this.extractTimeout.ElapsedMilliseconds > 5000L)
                 {
-                    if (!this.download.State.GetType().Equals(typeof(ProcessingFile)))
+                    if (!this.download.State.GetType().Equals(typeof(ProcessingFile)) || !this.download.data_extract_success)
                     {
                         this.download.State = new Idle(this.download);
                         this.serialport.DataReceived -= new Action<List<int>>(this.ProcessData);
@@ -222,7 +222,7 @@ namespace NorleNor.ArmCore.Arm
                     }
                 }
 
-                if (isNoData == false)
+                if (isNoData == false && this.stopExtraction == false)
                 {
                     // The command comes from the state ProcessData just left in place. A reply
                     // that matched nothing leaves the state unchanged, so the same command is sent
@@ -244,14 +244,13 @@ namespace NorleNor.ArmCore.Arm
         {
             try
             {
-                // Start, not Restart, so a running watch keeps counting. A failed write stops the
-                // watch, freezing the elapsed time.
+                // Start, not Restart, so a running watch keeps counting. A failed write leaves the
+                // watch running, so ExtractTimeout reports it.
                 this.extractTimeout.Start();
                 this.serialport.Write(cmd);
             }
             catch (Exception)
             {
-                this.extractTimeout.Stop();
             }
         }
     }

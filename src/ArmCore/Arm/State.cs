@@ -139,7 +139,7 @@ namespace NorleNor.ArmCore.Arm
             // again.
             if (!result.Except(data).Any())
             {
-                for (int i = 0; i < data.Count() - 1; i++)
+                for (int i = 0; i < data.Count() - 8; i++)
                 {
                     if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_LOG_WRITE_POINTER[1])
                     {
@@ -195,7 +195,7 @@ namespace NorleNor.ArmCore.Arm
 
             if (!result.Except(data).Any())
             {
-                for (int i = 0; i < data.Count() - 1; i++)
+                for (int i = 0; i < data.Count() - 8; i++)
                 {
                     if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_HISTORY_POINTER[1])
                     {
@@ -257,7 +257,7 @@ namespace NorleNor.ArmCore.Arm
             {
                 if (data.Count() > 8)
                 {
-                    for (int i = 0; i < data.Count() - 1; i++)
+                    for (int i = 0; i < data.Count() - 8; i++)
                     {
                         if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_LOG_READ_POINTER[1])
                         {
@@ -266,11 +266,12 @@ namespace NorleNor.ArmCore.Arm
                             // Example: write 5000 and read 3000 give 2000.
                             this.filesize = this.writepointer - this.readpointer;
 
-                            // When write is not above read, the size is 1000000 + read - write.
-                            // For example, write 100 and read 300 give 1000200.
+                            // When write is not above read, the log has wrapped and the size is
+                            // 1000000 - read + write. For example, write 100 and read 300 give
+                            // 999800.
                             if (this.download.writepointer <= this.readpointer)
                             {
-                                this.filesize = 1000000 + this.readpointer - this.writepointer;
+                                this.filesize = 1000000 - this.readpointer + this.writepointer;
                             }
 
                             // A size of 0 or less sends the download to Idle.
@@ -454,9 +455,9 @@ namespace NorleNor.ArmCore.Arm
             // percentage of filesize.
             this.filecounter += data.Count() * 100;
 
-            // Example: 500 values give filecounter 50000, and with filesize 1000 that is 50. The
-            // integer division runs before Math.Round, and a filesize of 0 throws.
-            this.downloadProgress = Math.Round((filecounter / filesize) * 1.0);
+            // Example: 500 values give filecounter 50000, and with filesize 1000 that is 50. A
+            // filesize of 0 gives 0.
+            this.downloadProgress = filesize == 0 ? 0 : Math.Round((double)filecounter / filesize);
 
             this.SetPropertiesForNextState();
         }
@@ -530,7 +531,7 @@ namespace NorleNor.ArmCore.Arm
             {
                 // The ProcessingFile constructor writes the file and sets State to
                 // ExtractComplete. This assignment runs after it, so State ends as ProcessingFile,
-                // which ArmExtract checks as success.
+                // which ArmExtract checks, with the write result, as success.
                 this.download.State = new ProcessingFile(this.download);
             }
 
@@ -642,7 +643,8 @@ namespace NorleNor.ArmCore.Arm
             {
                 var mergedDataList = ProcessLogFile(this.download.extractedData);
 
-                this.WriteLogFile(mergedDataList, download.FileType);
+                // ArmExtract reads a failed write as no success and as a timeout.
+                this.download.data_extract_success = this.WriteLogFile(mergedDataList, download.FileType);
                 
                 // The caller assigns this ProcessingFile after the constructor returns, which
                 // replaces this value.
