@@ -429,10 +429,11 @@ namespace NorleNor
                         Image loadedImage = Image.FromFile(file);
                         if (loadedImage.Width <= 400 && loadedImage.Height <= 73)
                         {
-                            this.pictureLogo.Image = Image.FromFile(file);
+                            this.pictureLogo.Image = loadedImage;
                             this.pictureLogo.Refresh();
                             break;
                         }
+                        loadedImage.Dispose();
                     }
                     catch (Exception ex)
                     {
@@ -578,7 +579,7 @@ namespace NorleNor
                     int idx = x.IndexOf("COM") + 3;
                     int len = x.Count() - idx;
                     string findCOM = "COM";
-                    for (int i = idx; i < len; ++i)
+                    for (int i = idx; i < idx + len; ++i)
                     {
                         if (((x[i] >= '0') && (x[i] <= '9')))
                         {
@@ -614,11 +615,12 @@ namespace NorleNor
         #region Update Connection
         /// <summary>
         /// Runs every 3 s on the UI thread. It does nothing while a user-started action has set
-        /// userActionPending.
+        /// userActionPending or the automatic connect runs, and it starts that connect only
+        /// while no port scan runs, so the unit and its cache are touched by one thread at a time.
         /// </summary>
         private void DispatcherTick(object sender, EventArgs e)
         {
-            if (!userActionPending)
+            if (!userActionPending && !bgwConnect2ARM.IsBusy)
             {
                 if (!bgwFindARMs.IsBusy)
                 {
@@ -634,7 +636,7 @@ namespace NorleNor
                 {
                     // Automatic connection is attempted only while the Extract tab is showing and
                     // at least one matching port is known.
-                    if (tabControl.SelectedTab == tabPageExtract && connectedARMs.Any() && !bgwConnect2ARM.IsBusy)
+                    if (tabControl.SelectedTab == tabPageExtract && connectedARMs.Any() && !bgwFindARMs.IsBusy)
                     {
                         bgwConnect2ARM.RunWorkerAsync();
                     }
@@ -745,9 +747,9 @@ namespace NorleNor
                 comboPorts.DataSource = connectedARMs;
 
                 Tuple<ARM, string, bool> selectedArm;
-                foreach (var item in connectedARMs)
+                foreach (var item in initializedARMs.Select(arm => arm.Item2).ToList())
                 {
-                    if (!initializedARMs.Exists(arm => arm.Item2.Equals(item)))
+                    if (!connectedARMs.Contains(item))
                     {
                         selectedArm = initializedARMs.Find(arm => arm.Item2.Equals(item));
                         if (selectedArm != null)
@@ -778,8 +780,8 @@ namespace NorleNor
                         initializedARMs.Add(Tuple.Create(new ARM(c_arm), c_arm, false));
                     }
 
-                    // activeARM is reassigned on this worker thread while the UI thread's timer
-                    // also reads it.
+                    // activeARM is reassigned on this worker thread; the UI thread's timer stays
+                    // out while it runs.
                     activeARM = initializedARMs.Find(arm => arm.Item2.Equals(c_arm)).Item1;
                     activeARM.InitializePort();
 
@@ -806,6 +808,7 @@ namespace NorleNor
                 if (bgwConnect2ARM.CancellationPending)
                 {
                     e.Cancel = true;
+                    break;
                 }
             }
         }
@@ -981,8 +984,8 @@ namespace NorleNor
                 {
                     activeARM.RequestArmDateTime();
 
-                    // This loop ends only when the unit reaches Idle. A CommandFailed state
-                    // resends the date/time request.
+                    // This loop ends when the unit reaches Idle, and the download ends on a cancel
+                    // or a timeout. A CommandFailed state resends the date/time request.
                     while (activeARM.currentState != typeof(Idle))
                     {
                         Thread.Sleep(100);
@@ -993,7 +996,7 @@ namespace NorleNor
                             Thread.Sleep(100);
                         }
                         if (bgwDownloadProgress.CancellationPending || activeARM.Timeout)
-                        { e.Cancel = true; }
+                        { e.Cancel = true; return; }
                     }
 
                     activeARM.SendDataExtract(FileType);
@@ -1020,7 +1023,7 @@ namespace NorleNor
 
                         // Check to see if cancellation is pending - if so exit
                         if (bgwDownloadProgress.CancellationPending)
-                        { e.Cancel = true; }
+                        { e.Cancel = true; break; }
 
                         // Check Progress
                         TempRmcSize = activeARM.RmcConfigurationSize;
@@ -1555,7 +1558,7 @@ namespace NorleNor
             bool armStatus = IsArmPoweredOn(true);
             if (armStatus)
             {
-                result = PollArmForInformation();
+                result = PollArmForInformation() && result;
             }
             else
             {
@@ -2081,9 +2084,10 @@ namespace NorleNor
                     }
                     else
                     {
-                        // Cancel Connection & attempt reconnection
+                        // Cancel Connection & attempt reconnection: the timer takes over again.
                         bgwConnect2ARM.CancelAsync();
                         Thread.Sleep(500);
+                        userActionPending = false;
                     }
                 }
             }
