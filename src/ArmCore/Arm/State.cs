@@ -266,9 +266,9 @@ namespace NorleNor.ArmCore.Arm
                             // Example: write 5000 and read 3000 give 2000.
                             this.filesize = this.writepointer - this.readpointer;
 
-                            // When write is not above read, the log has wrapped and the size is
-                            // 1000000 - read + write. For example, write 100 and read 300 give
-                            // 999800.
+                            // When write is not above read, the size runs round the end of the
+                            // 1000000-value log: 1000000 - read + write. For example, write 100
+                            // and read 300 give 999800.
                             if (this.download.writepointer <= this.readpointer)
                             {
                                 this.filesize = 1000000 - this.readpointer + this.writepointer;
