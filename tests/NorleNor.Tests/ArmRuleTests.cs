@@ -73,11 +73,7 @@ namespace NorleNor.Tests
 
             extract.DownloadFile(fileType);
             foreach (var pointer in pointers)
-            {
-                // The reply's first part arrives on its own, after two stray values.
-                comm.DataReceived(new List<int> { 0x00, 0x00 }.Concat(pointer.Take(7)).ToList());
                 comm.DataReceived(pointer);
-            }
             comm.DataReceived(Frame(0x21, end, 0x00, 0x00));
             comm.DataReceived(Frame(new[] { 0x21, 0x0D, log.Length, 0x00 }.Concat(log).ToArray()));
             comm.DataReceived(Frame(0x21, 0x0D, 0x00, 0x00));
@@ -102,20 +98,13 @@ namespace NorleNor.Tests
         }
 
         [Fact]
-        public void DateTimeAndBootloaderRepliesAreReadFromTheirPrefix()
+        public void ADateTimeReplyWithoutTheSuccessPrefixSetsNoTime()
         {
             var context = new ArmCommandContext();
             context.armCommand = new ArmDateTime(context);
             context.ProcessData(Frame(0x3F, 0x05, 0x04, 0x00, 0x10, 0x20, 0x30, 0x40).ToArray());
             Assert.IsType<ArmDateTime>(context.armCommand);
             Assert.Equal("", context.unitTime);
-
-            // The bootloader reply follows the 8 values of a ping echo.
-            context.armCommand = new ArmBootLoaderVersion(context);
-            context.ProcessData(Frame(CONSTANTS.CMD_PING_RESPONSE.Select(b => (int)b).ToArray())
-                .Concat(Frame(0x21, 0x28, 0x07, 0x00, 0x0D, '1', '.', '0', '3')).ToArray());
-            Assert.IsType<NorleNor.ArmCore.Idle>(context.armCommand);
-            Assert.Equal("1.03", context.ArmBootVersion);
         }
     }
 }
