@@ -2344,8 +2344,8 @@ namespace NorleNor
                         List<DataEvent> dataEvents = new List<DataEvent>();
                         string txtBoxText = "";
                         // The placeholder text counts as no event ID. An ID with characters from
-                        // Path.GetInvalidFileNameChars is rejected, and the throw ends report
-                        // generation in the catch below.
+                        // Path.GetInvalidFileNameChars is rejected, and report generation ends
+                        // after its message.
                         if (textBoxEventId.Text != "Set Custom Event ID..." && (textBoxEventId.Text.Trim() != ""))
                         {
                             txtBoxText = textBoxEventId.Text;
@@ -2354,7 +2354,7 @@ namespace NorleNor
                                 MessageBox.Show("Invalid character in Event ID!", "Event ID Error");
                                 textBoxEventId.Text = "Set Custom Event ID...";
                                 textBoxEventId.ForeColor = Color.DimGray;
-                                throw new Exception("Invalid Event ID");
+                                return;
                             }
                         }
 
@@ -2369,7 +2369,7 @@ namespace NorleNor
                         dataCollection.ProcessCollection();
 
                         // TimeDifference from the rmc data is parsed with TimeSpan.Parse. A value
-                        // that does not parse ends generation in the catch below.
+                        // that does not parse ends generation in the catch below, which shows why.
                         string tmp = rmcDataReportProcessor.TimeDifference;
                         TimeSpan correctTime = TimeSpan.Parse(tmp);
 
@@ -2414,6 +2414,7 @@ namespace NorleNor
                     }
                     catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message, "Report Error");
                     }
                 }
             }

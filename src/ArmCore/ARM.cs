@@ -434,6 +434,7 @@ namespace NorleNor.ArmCore
                 // Bytes received at the previous rate would be garbage at the new one and could be
                 // parsed as the ping reply.
                 this.serialPort.port.DiscardInBuffer();
+                this.dataRequest.ResetTimeout();
                 this.SendPing();  //send a standard ping and see what comes back
                 while (currentState != typeof(Idle))
                 {
@@ -456,6 +457,7 @@ namespace NorleNor.ArmCore
                     //Try the second baud rate (arm-connect -> arm)
                     this.serialPort.SetBaudrate(115200);
                     this.serialPort.port.DiscardInBuffer();
+                    this.dataRequest.ResetTimeout();
                     this.SendPing();  //send a standard ping and see what comes back
                     while (currentState != typeof(Idle))
                     {
@@ -476,6 +478,7 @@ namespace NorleNor.ArmCore
                         //Try the thrid baudrate (arm-connect wireless)
                         this.serialPort.SetBaudrate(576000);
                         this.serialPort.port.DiscardInBuffer();
+                        this.dataRequest.ResetTimeout();
                         this.SendPing();  //send a standard ping and see what comes back
                         while (currentState != typeof(Idle))
                         {
@@ -589,7 +592,7 @@ namespace NorleNor.ArmCore
                         if (userAborted)
                         {
                             //Let the user know what happened...
-                            StreamWriter writer = new StreamWriter(recordsPath, true);
+                            using StreamWriter writer = new StreamWriter(recordsPath, true);
                             writer.WriteLine("");
                             writer.WriteLine("[History]");
                             writer.WriteLine("USER ABORTED OPERATIONS!");
@@ -598,7 +601,7 @@ namespace NorleNor.ArmCore
                         else
                         {
                             //Let the user know what happened...
-                            StreamWriter writer = new StreamWriter(recordsPath, true);
+                            using StreamWriter writer = new StreamWriter(recordsPath, true);
                             writer.WriteLine("");
                             writer.WriteLine("[History]");
                             writer.WriteLine("ERROR DOWNLOADING HISTORY FILE!");
@@ -616,7 +619,7 @@ namespace NorleNor.ArmCore
                         }
 
                         //Let the user know what happened...
-                        StreamWriter writer = new StreamWriter(recordsPath, true);
+                        using StreamWriter writer = new StreamWriter(recordsPath, true);
                         writer.WriteLine("");
                         writer.WriteLine("[Log]");
                         writer.WriteLine("ERROR DOWNLOADING LOG FILE!");

@@ -171,6 +171,14 @@ namespace NorleNor.ArmCore
         }
 
         /// <summary>
+        /// Clears the clock, so the next command times from zero even after a timeout.
+        /// </summary>
+        public void ResetTimeout()
+        {
+            timeout.Reset();
+        }
+
+        /// <summary>
         /// This method will return a request command for a data / configuration object.
         /// </summary>
         /// <returns>bytes[]</returns>

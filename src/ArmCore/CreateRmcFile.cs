@@ -178,7 +178,7 @@ namespace NorleNor.ArmCore
             {
                 // Opened in append mode, so an existing file with the same name is extended, not
                 // replaced.
-                System.IO.StreamWriter armArchive = new System.IO.StreamWriter(localFilePath, true);
+                using System.IO.StreamWriter armArchive = new System.IO.StreamWriter(localFilePath, true);
                 string softVer = armRequest.norleNorSoftwareVersion;
                 string buildDate = armRequest.norleNorBuildDate;
 

@@ -1363,7 +1363,7 @@ namespace NorleNor.ArmCore
                 {
                     // This appends a section to the .rmc file and creates the file if it is
                     // missing. An empty path skips this step.
-                    System.IO.StreamWriter outFile = new System.IO.StreamWriter(this.armRequest.absoluteRmcFilePath, true);
+                    using System.IO.StreamWriter outFile = new System.IO.StreamWriter(this.armRequest.absoluteRmcFilePath, true);
                     outFile.WriteLine("");
                     outFile.WriteLine("[History]");
                     outFile.WriteLine(@"File_name=" + this.fileName);
@@ -1380,7 +1380,7 @@ namespace NorleNor.ArmCore
 
                 if (this.armRequest.absoluteRmcFilePath != "")
                 {
-                    System.IO.StreamWriter outFile = new System.IO.StreamWriter(this.armRequest.absoluteRmcFilePath, true);
+                    using System.IO.StreamWriter outFile = new System.IO.StreamWriter(this.armRequest.absoluteRmcFilePath, true);
                     outFile.WriteLine("");
                     outFile.WriteLine("[Log]");
                     outFile.WriteLine(@"File_name=" + this.fileName);
