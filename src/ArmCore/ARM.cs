@@ -48,7 +48,7 @@ namespace NorleNor.ArmCore
         private string norleNorSoftwareVersion;
         private string norleNorBuildDate;
         private string armSerialNumber = "";
-        private int requestedBaudrate = 19200;
+        private int requestedBaudrate = CONSTANTS.BAUD_RATE_19200;
         private int armConfigIterator;
         private List<string> armConfigurationData = new List<string>();
         ArmCommandContext dataRequest = new ArmCommandContext();
@@ -340,7 +340,7 @@ namespace NorleNor.ArmCore
         {
             // The port opens at 19200, the first rate InitializePort tries. The state starts as
             // Idle, so currentState reads Idle before any command is sent.
-            serialPort = new Comm(new System.IO.Ports.SerialPort(comportName, 19200));
+            serialPort = new Comm(new System.IO.Ports.SerialPort(comportName, CONSTANTS.BAUD_RATE_19200));
             serialPort.DataReceived += new Action<List<int>>(ProcessData);
             dataRequest.armCommand = new Idle(dataRequest);
         }
@@ -430,7 +430,7 @@ namespace NorleNor.ArmCore
             if (!bluetooth)
             {
                 //Try the default baud rate
-                this.serialPort.SetBaudrate(19200);
+                this.serialPort.SetBaudrate(CONSTANTS.BAUD_RATE_19200);
                 // Bytes received at the previous rate would be garbage at the new one and could be
                 // parsed as the ping reply.
                 this.serialPort.port.DiscardInBuffer();
@@ -455,7 +455,7 @@ namespace NorleNor.ArmCore
                 else
                 {
                     //Try the second baud rate (arm-connect -> arm)
-                    this.serialPort.SetBaudrate(115200);
+                    this.serialPort.SetBaudrate(CONSTANTS.BAUD_RATE_115200);
                     this.serialPort.port.DiscardInBuffer();
                     this.dataRequest.ResetTimeout();
                     this.SendPing();  //send a standard ping and see what comes back
@@ -476,7 +476,7 @@ namespace NorleNor.ArmCore
                     else
                     {
                         //Try the thrid baudrate (arm-connect wireless)
-                        this.serialPort.SetBaudrate(576000);
+                        this.serialPort.SetBaudrate(CONSTANTS.BAUD_RATE_576000);
                         this.serialPort.port.DiscardInBuffer();
                         this.dataRequest.ResetTimeout();
                         this.SendPing();  //send a standard ping and see what comes back
@@ -573,8 +573,8 @@ namespace NorleNor.ArmCore
                 if (this.dataRequest.absoluteRmcFilePath != "")
                 {
                     recordsPath = Path.GetFullPath(this.dataRequest.absoluteRmcFilePath);
-                    logPath = Path.GetDirectoryName(recordsPath) + @"\" + Path.GetFileNameWithoutExtension(recordsPath).ToString() + ".rml";
-                    historyPath = Path.GetDirectoryName(recordsPath) + @"\" + Path.GetFileNameWithoutExtension(recordsPath).ToString() + ".rmh";
+                    logPath = Path.GetDirectoryName(recordsPath) + @"\" + Path.GetFileNameWithoutExtension(recordsPath) + ".rml";
+                    historyPath = Path.GetDirectoryName(recordsPath) + @"\" + Path.GetFileNameWithoutExtension(recordsPath) + ".rmh";
 
                     // A history download counts as failed when it was requested but its path is
                     // still empty. The partial file is removed and a note is appended to the
@@ -983,9 +983,9 @@ namespace NorleNor.ArmCore
             //clear and add command //adding offset to data//get crc////get total length/////store length/////compile///
 
             //Adding Offset to data
-            byte[] mData = { (byte)(configOffSet) };
+            byte[] offsetByte = { (byte)(configOffSet) };
             // The offset is cast to byte, so only its low 8 bits are sent.
-            byte[] finalData = oCRC.AppendBytes(mData, data);
+            byte[] finalData = oCRC.AppendBytes(offsetByte, data);
 
             //Get CRC
             finalData = oCRC.AppendBytes(finalData, oCRC.CRC16(finalData, 0));
@@ -1004,8 +1004,8 @@ namespace NorleNor.ArmCore
 
         public void RequestArmConfig(int configOffSet)
         {
-            byte[] mData = { (byte)(configOffSet) };
-            byte[] cmd = oCRC.AppendBytes(CONSTANTS.CMD_UNIT_CONFIG, mData);
+            byte[] offsetByte = { (byte)(configOffSet) };
+            byte[] cmd = oCRC.AppendBytes(CONSTANTS.CMD_UNIT_CONFIG, offsetByte);
             this.SendCommand(cmd);
         }
 
@@ -1033,10 +1033,10 @@ namespace NorleNor.ArmCore
             if (cmdStart >= 0)
             {
                 //Grab the size of the response
-                int endCmd = localData[cmdStart + 2] + (localData[cmdStart + 3] << 8);
+                int blockSize = localData[cmdStart + 2] + (localData[cmdStart + 3] << 8);
                 //copy out the offset
                 //trim off head and tail
-                byte[] data = new byte[endCmd - 3];
+                byte[] data = new byte[blockSize - 3];
                 Array.Copy(localData, (cmdStart + 5), data, 0, data.Length);
 
                 byte configOffSet = localData[cmdStart + 4];
@@ -1069,8 +1069,8 @@ namespace NorleNor.ArmCore
         {
             // The request is CMD_UNIT_CONFIG followed by the current iterator as the offset byte,
             // with no length or CRC.
-            byte[] mData = { (byte)(this.armConfigIterator) };
-            byte[] cmd = oCRC.AppendBytes(CONSTANTS.CMD_UNIT_CONFIG, mData);
+            byte[] offsetByte = { (byte)(this.armConfigIterator) };
+            byte[] cmd = oCRC.AppendBytes(CONSTANTS.CMD_UNIT_CONFIG, offsetByte);
             this.SendCommand(cmd);
         }
 
@@ -1092,7 +1092,7 @@ namespace NorleNor.ArmCore
                     valid = true;
                     break;
                 }
-                else if (localData[x] == CONSTANTS.CMD_FAILURE_PREFIX && localData[x+1] == 2)
+                else if (localData[x] == CONSTANTS.CMD_FAILURE_PREFIX && localData[x+1] == CONSTANTS.CMD_UNIT_CONFIG[1])
                 {
                     //Next one
                     string value = "Config_" + armConfigIterator.ToString("00") + "=";
@@ -1105,10 +1105,10 @@ namespace NorleNor.ArmCore
 
             if (cmdStart >= 0)
             {
-                int endCmd = localData[cmdStart + 2] + (localData[cmdStart + 3] << 8);
+                int blockSize = localData[cmdStart + 2] + (localData[cmdStart + 3] << 8);
                 //copy out the offset
                 //trim off head and tail
-                byte[] data = new byte[endCmd - 3];
+                byte[] data = new byte[blockSize - 3];
                 Array.Copy(localData, (cmdStart + 5), data, 0, data.Length);
                 string configAsString = "Config_" + armConfigIterator.ToString("00") + "=" + BitConverter.ToString(data).Replace("-", " ");
 
@@ -1134,10 +1134,9 @@ namespace NorleNor.ArmCore
             else
             {
                 //Error
-                string tempErrorString = "failed to grab config.. =";
                 // An unrecognised reply logs the raw bytes and stops the walk without advancing
                 // the iterator.
-                armConfigurationData.Add(tempErrorString + BitConverter.ToString(localData).Replace("-", " "));
+                armConfigurationData.Add("failed to grab config.. =" + BitConverter.ToString(localData).Replace("-", " "));
             }
         }
 
@@ -1172,8 +1171,7 @@ namespace NorleNor.ArmCore
                 // polling loops then treat it as success.
                 try
                 {
-                    Type localType = dataRequest.armCommand.GetType();
-                    return localType;
+                    return dataRequest.armCommand.GetType();
                 }
                 catch (Exception)
                 {

@@ -139,9 +139,9 @@ namespace NorleNor.ArmCore
             // Each int keeps only its low byte on the little-endian platform, so 0x1FF becomes
             // 0xFF.
             List<byte> bytes = new List<byte>(data.GetUpperBound(0));
-            foreach (int myint in data)
+            foreach (int value in data)
             {
-                bytes.Add(BitConverter.GetBytes(myint)[0]);
+                bytes.Add(BitConverter.GetBytes(value)[0]);
             }
             return bytes.ToArray();
         }
@@ -207,15 +207,14 @@ namespace NorleNor.ArmCore
 
         public override byte[] GetRequestCommand()
         {
-            byte[] command = new byte[6]{0x21,0x00,0x00,0x00,0x3A,0xC5};
-            return command;
+            return new byte[6]{0x21,0x00,0x00,0x00,0x3A,0xC5};
         }
 
         public override void ProcessData(int[] data)
         {
             
-            List<int> tRawData = data.ToList();
-            List<int> expectedData = new int[6] { 0x21, 0x00, 0x00, 0x00, 0x3A, 0xC5 }.ToList();
+            List<int> values = data.ToList();
+            List<int> expectedData = CONSTANTS.CMD_PING_RESPONSE.Select(b => (int)b).ToList();
             bool result = false;
             // Succeeds on an exact 6-byte echo of the ping at any offset, e.g. a leading stray
             // byte before 21 00 00 00 3A C5. It also succeeds on the header 21 00 04 00 at any
@@ -224,12 +223,12 @@ namespace NorleNor.ArmCore
             {
                 // Near the end Take returns fewer than six values, and SequenceEqual is false
                 // rather than going out of range.
-                if (tRawData.Skip(x).Take(expectedData.Count()).SequenceEqual(expectedData))
+                if (values.Skip(x).Take(expectedData.Count()).SequenceEqual(expectedData))
                 {
                     result = true;
                     break;
                 }
-                else if ((x + 3 < tRawData.Count) && (tRawData[x] == 0x21) && (tRawData[x + 1] == 0x00) && (tRawData[x + 2] == 0x04) && (tRawData[x + 3] == 0x00))
+                else if ((x + 3 < values.Count) && (values[x] == 0x21) && (values[x + 1] == 0x00) && (values[x + 2] == 0x04) && (values[x + 3] == 0x00))
                 {
                     result = true;
                     serialEmbeddedPacket = true;

@@ -146,7 +146,7 @@ namespace NorleNor.ArmCore
         public int batterySerialNumber = 0;
         public int batteryCharge = 0;
 
-        public NorleNor.ArmCore.ArmCommandState armCommand
+        public ArmCommandState armCommand
         {
             get
             {

@@ -72,26 +72,26 @@ namespace NorleNor.ArmCore
         public override void ProcessData(int[] data)
         {
             int find_index = -1;
-            bool sortaSentinel = false;
+            bool valid = false;
             // Each received value is truncated to its low 8 bits.
-            byte[] data_as_ushort = data.Select(i => (byte)i).ToArray();
+            byte[] bytes = data.Select(i => (byte)i).ToArray();
 
             // This loop will look for a pattern of bytes
             // within the data steam that would indicate a successful command preceded
             // by specific data payload
-            for (int i = 0; i < data_as_ushort.Count() - 1; ++i)
+            for (int i = 0; i < bytes.Count() - 1; ++i)
             {
                 // Success and failure are checked at each position, and the earliest match wins.
                 // The loop stops one byte short of the end so that i + 1 stays in range.
-                if ((data_as_ushort[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX) &&
-                    (data_as_ushort[i + 1] == Communication.CONSTANTS.CMD_UNIT_CONFIG[1]))
+                if ((bytes[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX) &&
+                    (bytes[i + 1] == Communication.CONSTANTS.CMD_UNIT_CONFIG[1]))
                 {
                     find_index = i;
-                    sortaSentinel = true;
+                    valid = true;
                     break;
                 }
-                if ((data_as_ushort[i] == Communication.CONSTANTS.CMD_FAILURE_PREFIX) &&
-                    (data_as_ushort[i + 1] == 0x02))
+                if ((bytes[i] == Communication.CONSTANTS.CMD_FAILURE_PREFIX) &&
+                    (bytes[i + 1] == Communication.CONSTANTS.CMD_UNIT_CONFIG[1]))
                 {
 
                     // Item names are zero-based and use the count before adding, so the first item
@@ -100,27 +100,27 @@ namespace NorleNor.ArmCore
                     string failureString = "Config_" + armConfigurationData.Count.ToString("00") + "=";
                     armConfigurationData.Add(failureString);
                     find_index = -1;
-                    sortaSentinel = true;
+                    valid = true;
                     ++failureCount;
                     break;
                 }
             }
 
             // This will have to parse the data block and transform it into a readable string
-            if (find_index >= 0 && find_index + 3 < data_as_ushort.Length)
+            if (find_index >= 0 && find_index + 3 < bytes.Length)
             {
                 // Block size is a little-endian 16-bit value: low byte at find_index+2, high byte
                 // at find_index+3. For bytes 0x07 0x00 the size is 7, giving a 4-byte payload
                 // copied from find_index+5.
-                int block_size = data_as_ushort[find_index + 2] + (data_as_ushort[find_index + 3] << 8);
+                int block_size = bytes[find_index + 2] + (bytes[find_index + 3] << 8);
                 int dataLength = block_size - 3;
                 // Rejects block sizes below 3 and payloads running past the received bytes.
                 // Nothing is added in that case, so the item count does not advance for this
                 // response.
-                if (dataLength >= 0 && find_index + 5 + dataLength <= data_as_ushort.Length)
+                if (dataLength >= 0 && find_index + 5 + dataLength <= bytes.Length)
                 {
                     byte[] dataBlock = new byte[dataLength];
-                    Array.Copy(data_as_ushort, find_index+5, dataBlock, 0, dataBlock.Length);
+                    Array.Copy(bytes, find_index+5, dataBlock, 0, dataBlock.Length);
 
                     string dataBlockAsString = "Config_" + armConfigurationData.Count.ToString("00") + "=" + BitConverter.ToString(dataBlock).Replace("-", " ");
 

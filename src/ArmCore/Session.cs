@@ -36,9 +36,9 @@ namespace NorleNor.ArmCore
 
 		public override void ProcessData( int[] _data )
         {       
-            byte[] data = ConvertIntArrayToByteArray((int[])_data);
-            byte[] sessionBusyReplyA = { 63, 48, 0, 0, 98, 185 };
-            byte[] sessionBusyReplyB = { 33, 48, 0, 0, 159, 0 };
+            byte[] data = ConvertIntArrayToByteArray(_data);
+            byte[] sessionFailureReply = { 63, 48, 0, 0, 98, 185 };
+            byte[] sessionEmptySuccessReply = { 33, 48, 0, 0, 159, 0 };
 
             // Except works on sets, so a pattern matches when each of its byte values occurs
             // anywhere in the reply, in any order and any number of times. The checks run in this
@@ -61,12 +61,12 @@ namespace NorleNor.ArmCore
                 this.sessionInfo = 2;
                 this.StateResolution(true);
             }
-            else if (!(sessionBusyReplyB.Except(data).Any()))                                       //check if a session is busy
+            else if (!(sessionEmptySuccessReply.Except(data).Any()))                                //check for an empty success reply
             {
                 this.sessionInfo = 1;
                 this.StateResolution(false);
             }
-            else if (!(sessionBusyReplyA.Except(data).Any()))                                       //check if a session is busy
+            else if (!(sessionFailureReply.Except(data).Any()))                                     //check for a failure reply
             {
                 this.sessionInfo = 1;
                 this.StateResolution(false);
@@ -134,7 +134,7 @@ namespace NorleNor.ArmCore
         public override void ProcessData(int[] data)
         {
             int index = -1;
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+            for (int i = 0; i < data.Count() - 1; i++)
             {
                 if (data[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX &&
                    data[i + 1] == Communication.CONSTANTS.CMD_UNIT_SERIALNUMBER[1])
@@ -146,29 +146,29 @@ namespace NorleNor.ArmCore
 
             if (index >= 0)
             {
-                List<int> tmp = new List<int>();
-                for (int j = index; j < System.Linq.Enumerable.Count(data); j++)
+                List<int> frame = new List<int>();
+                for (int j = index; j < data.Count(); j++)
                 {
-                    tmp.Add(data[j]);
+                    frame.Add(data[j]);
                 }
 
-                if (tmp.Count > 4)
+                if (frame.Count > 4)
                 {
                     // The length field is two bytes, low byte first, and counts three bytes beyond
                     // the payload. The payload starts five bytes after the prefix, so a field of
-                    // 07 00 gives a 4-byte payload at tmp[5..8].
-                    int payloadLength = tmp[2] + (tmp[3] << 8) - 3;
-                    if (payloadLength > 0 && tmp.Count >= 5 + payloadLength)
+                    // 07 00 gives a 4-byte payload at frame[5..8].
+                    int payloadLength = frame[2] + (frame[3] << 8) - 3;
+                    if (payloadLength > 0 && frame.Count >= 5 + payloadLength)
                     {
                         if (payloadLength == 2)
                         {
                             // Two- and four-byte payloads are little-endian integers, so bytes 39
                             // 30 give 12345.
-                            UnitSerialNumber = (tmp[5] + (tmp[6] << 8)).ToString();
+                            UnitSerialNumber = (frame[5] + (frame[6] << 8)).ToString();
                         }
                         else if (payloadLength == 4)
                         {
-                            UnitSerialNumber = (tmp[5] + (tmp[6] << 8) + (tmp[7] << 16) + (tmp[8] << 24)).ToString();
+                            UnitSerialNumber = (frame[5] + (frame[6] << 8) + (frame[7] << 16) + (frame[8] << 24)).ToString();
                         }
                         else
                         {
@@ -179,7 +179,7 @@ namespace NorleNor.ArmCore
                                 // serial number and a failed command. Fewer than six leave
                                 // trailing NUL characters in the string.
                                 byte[] payload = new byte[6];
-                                Array.Copy(tmp.ToArray(), 5, payload, 0, payloadLength);
+                                Array.Copy(frame.ToArray(), 5, payload, 0, payloadLength);
                                 UnitSerialNumber = System.Text.Encoding.ASCII.GetString(payload);
                             }
                             catch (Exception )
@@ -193,7 +193,7 @@ namespace NorleNor.ArmCore
 
             // A reply with fewer than two elements leaves the state unchanged, so a longer reply
             // can still arrive.
-            if (System.Linq.Enumerable.Count(data) > 1)
+            if (data.Count() > 1)
             {
                 bool cmdSuccess;
 
@@ -264,7 +264,7 @@ namespace NorleNor.ArmCore
 
 		public override void ProcessData( int[] _data )
 		{
-			byte[] data = ConvertIntArrayToByteArray( (int[])_data );
+			byte[] data = ConvertIntArrayToByteArray( _data );
 			byte[] normalMode = CONSTANTS.CMD_NORMAL_MODE_SUCCESS;
 			bool cmdSuccess;
 
@@ -318,11 +318,11 @@ namespace NorleNor.ArmCore
 
 		public override void ProcessData( int[] _data )
 		{
-			byte[] data = ConvertIntArrayToByteArray( (int[])_data );
-			byte[] normalMode = CONSTANTS.CMD_MAINTENANCE_MODE_SUCCESS;
+			byte[] data = ConvertIntArrayToByteArray( _data );
+			byte[] maintenanceMode = CONSTANTS.CMD_MAINTENANCE_MODE_SUCCESS;
 			bool cmdSuccess;
 
-            if (!(normalMode.Except(data).Any()))                       // verify
+            if (!(maintenanceMode.Except(data).Any()))                  // verify
 			{
 				cmdSuccess = true;
 			}
@@ -392,7 +392,7 @@ namespace NorleNor.ArmCore
 
 		public override void ProcessData( int[] _data )
 		{
-			byte[] data = ConvertIntArrayToByteArray( (int[])_data );
+			byte[] data = ConvertIntArrayToByteArray( _data );
 			byte[] command = { CONSTANTS.CMD_BAUD_RATE[ 0 ], CONSTANTS.CMD_BAUD_RATE[ 1 ] };
 			bool cmdSuccess;
 
@@ -446,7 +446,7 @@ namespace NorleNor.ArmCore
         int nextMaintenance = 0;
         double maintenanceTime = 0.0;
         double motorTally = 0;
-        double nextMaint = 0;
+        double remainingStrokes = 0;
         #endregion
 
         #region constructor
@@ -481,7 +481,7 @@ namespace NorleNor.ArmCore
             // searched for.
             if (!(cmdPrefix.Except(data).Any()))
             {
-                for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+                for (int i = 0; i < data.Count() - 1; i++)
                 {
                     if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_UNIT_PROTOCOL[1])
                     {
@@ -490,16 +490,16 @@ namespace NorleNor.ArmCore
                     }
                 }
 
-                int payloadLength1 = -1;
+                int payloadLength = -1;
                 if (index >= 0 && index + 3 < data.Length)
-                    payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 3;
+                    payloadLength = data[index + 2] + (data[index + 3] << 8) - 3;
 
                 // The length field minus three must give at least six bytes, since payload[5] is
                 // the last offset read below.
-                if (payloadLength1 >= 6 && index + 5 + payloadLength1 <= data.Length)
+                if (payloadLength >= 6 && index + 5 + payloadLength <= data.Length)
                 {
-                    int[] payload = new int[payloadLength1];
-                    Array.Copy(data, index + 5, payload, 0, payloadLength1);
+                    int[] payload = new int[payloadLength];
+                    Array.Copy(data, index + 5, payload, 0, payloadLength);
 
                     // The rate is one byte at payload[0] and payload[1] is skipped. The depth is a
                     // little-endian 16-bit value at payload[2..3].
@@ -513,12 +513,12 @@ namespace NorleNor.ArmCore
                     if (this.motorStrokesLimit > 0)
                         this.nextMaintenance = this.motorStrokesLimit;
 
-                    nextMaint = (double)(this.nextMaintenance - this.motorTally);
+                    remainingStrokes = (double)(this.nextMaintenance - this.motorTally);
                     // Remaining strokes divided by strokes per minute and by 60 gives hours. A
                     // limit of 1,000,000, a tally of 100,000 and 100 per minute give 900,000 / 100
                     // / 60 = 150. A zero rate yields Infinity, or NaN when nothing remains, rather
                     // than an exception.
-                    maintenanceTime = (double)(this.nextMaint / (double)this.compressionsPerMinute / (double)60);
+                    maintenanceTime = (double)(this.remainingStrokes / (double)this.compressionsPerMinute / (double)60);
 
                     this.StateResolution(false);
                 }
@@ -599,7 +599,7 @@ namespace NorleNor.ArmCore
 
             if (!(cmdPrefix.Except(data).Any()))
             {
-                for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+                for (int i = 0; i < data.Count() - 1; i++)
                 {
                     if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_UNIT_SW_VERSION[1])
                     {
@@ -611,30 +611,29 @@ namespace NorleNor.ArmCore
                 if (index >= 0)
                 {
                     // At least five elements from the prefix are needed to read the length bytes.
-                    if (System.Linq.Enumerable.Count(data) - index > 4)
+                    if (data.Count() - index > 4)
                     {
                         // Here the length field minus one is the payload length, unlike the minus
                         // three used by the serial number and protocol replies.
-                        int payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 1;
+                        int payloadLength = data[index + 2] + (data[index + 3] << 8) - 1;
 
                         // Each int is cut to its low byte.
                         byte[] bData = Array.ConvertAll<int, byte>(data, delegate(int c)
                         {
-                            byte reData = (byte)c;
-                            return reData;
+                            return (byte)c;
                         });
 
-                        if (payloadLength1 >= 2 && index + 5 + payloadLength1 <= System.Linq.Enumerable.Count(data))
+                        if (payloadLength >= 2 && index + 5 + payloadLength <= data.Count())
                         {
-                            byte[] payload = new byte[payloadLength1];
-                            Array.Copy(bData, index + 5, payload, 0, payloadLength1);
+                            byte[] payload = new byte[payloadLength];
+                            Array.Copy(bData, index + 5, payload, 0, payloadLength);
 
                             // The upper six bits of payload[1] are the major number, and its low
                             // two bits with payload[0] form a ten-bit minor. Bytes 0C 05 give 1
                             // and (1 << 8) + 12 = 268, so "1.268". The minor is not zero-padded.
                             int intPart = payload[1] >> 2;
-                            int tempDec = payload[1] & 0x03;
-                            int decPart = ((int)payload[0] + (tempDec << 8));
+                            int decHighBits = payload[1] & 0x03;
+                            int decPart = ((int)payload[0] + (decHighBits << 8));
 
                             armSoftwareVersion = intPart.ToString() + "." + decPart.ToString();
 
@@ -718,7 +717,7 @@ namespace NorleNor.ArmCore
         {
             int index = -1;
 
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+            for (int i = 0; i < data.Count() - 1; i++)
             {
                 if (data[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == Communication.CONSTANTS.CMD_BATTERY_INFO[1])
                 {
@@ -734,9 +733,9 @@ namespace NorleNor.ArmCore
                     // This reply uses the whole length field as the payload length. Its payload
                     // starts right after the length bytes, one byte earlier than in the other
                     // replies.
-                    int payloadLength1 = data[index + 2] + (data[index + 3] << 8);
-                    int[] payload = new int[payloadLength1];
-                    Array.Copy(data, index + 4, payload, 0, payloadLength1);
+                    int payloadLength = data[index + 2] + (data[index + 3] << 8);
+                    int[] payload = new int[payloadLength];
+                    Array.Copy(data, index + 4, payload, 0, payloadLength);
                     // The charge is read at 6..7, the battery serial at 24..27 and the expiry at
                     // 28..31, all little-endian. A payload shorter than 32 bytes, or a length
                     // beyond the received data, throws and the catch reports failure. A top byte
@@ -819,9 +818,7 @@ namespace NorleNor.ArmCore
         {
             int index = -1;
 
-            int[] cmdPrefix = { CONSTANTS.CMD_SUCCESS_PREFIX, CONSTANTS.CMD_MOTOR_CONFIG[1] };
-
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+            for (int i = 0; i < data.Count() - 1; i++)
             {
                 if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_MOTOR_CONFIG[1])
                 {
@@ -834,12 +831,12 @@ namespace NorleNor.ArmCore
             {
                 // The length minus one must leave at least four bytes. The stroke limit is a
                 // little-endian 32-bit value at the start of the payload.
-                int payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 1;
+                int payloadLength = data[index + 2] + (data[index + 3] << 8) - 1;
 
-                if (payloadLength1 >= 4 && index + 5 + payloadLength1 <= data.Length)
+                if (payloadLength >= 4 && index + 5 + payloadLength <= data.Length)
                 {
-                    int[] payload = new int[payloadLength1];
-                    Array.Copy(data, index + 5, payload, 0, payloadLength1);
+                    int[] payload = new int[payloadLength];
+                    Array.Copy(data, index + 5, payload, 0, payloadLength);
 
                     this.motorStrokesLimit = payload[0] + (payload[1] << 8) + (payload[2] << 16) + (payload[3] << 24);
                     
@@ -912,7 +909,7 @@ namespace NorleNor.ArmCore
         {
             int index = -1;
 
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+            for (int i = 0; i < data.Count() - 1; i++)
             {
                 if (data[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == Communication.CONSTANTS.CMD_MOTOR_TALLY[1])
                 {
@@ -921,14 +918,14 @@ namespace NorleNor.ArmCore
                 }
             }
 
-            int payloadLength1 = -1;
+            int payloadLength = -1;
             if (index >= 0 && index + 3 < data.Length)
-                payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 1;
+                payloadLength = data[index + 2] + (data[index + 3] << 8) - 1;
 
-            if (payloadLength1 >= 4 && index + 5 + payloadLength1 <= data.Length)
+            if (payloadLength >= 4 && index + 5 + payloadLength <= data.Length)
             {
-                int[] payload = new int[payloadLength1];
-                Array.Copy(data, index + 5, payload, 0, payloadLength1);
+                int[] payload = new int[payloadLength];
+                Array.Copy(data, index + 5, payload, 0, payloadLength);
                 this.motorTally = payload[0] + (payload[1] << 8) + (payload[2] << 16) + (payload[3] << 24);
                 this.StateResolution(false);
             }
@@ -1009,7 +1006,7 @@ namespace NorleNor.ArmCore
         {
             int index = -1;
 
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+            for (int i = 0; i < data.Count() - 1; i++)
             {
                 if (data[i] == Communication.CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == Communication.CONSTANTS.CMD_GET_UNIT_DATETIME[1])
                 {
@@ -1020,10 +1017,9 @@ namespace NorleNor.ArmCore
 
             // A shorter reply, or one without the prefix, leaves the state unchanged, waiting for
             // more data.
-            if (index >= 0 && System.Linq.Enumerable.Count(data) > index + 8)
+            if (index >= 0 && data.Count() > index + 8)
             {
                 int[] payload = new int[4];
-                int[] tmpData = System.Linq.Enumerable.ToArray(data);
 
                 try
                 {
@@ -1032,7 +1028,7 @@ namespace NorleNor.ArmCore
                     DateTime locTime = DateTime.Now;
                 // The seconds count starts four elements after the prefix, right after the length
                 // bytes.
-                Array.Copy(tmpData, index + 4, payload, 0, 4);
+                Array.Copy(data, index + 4, payload, 0, 4);
                 int unitSec = payload[0] + (payload[1] << 8) + (payload[2] << 16) + (payload[3] << 24);
                 DateTime originDate = System.DateTime.ParseExact("1/1/2000 00:00:00", "M/d/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 // The escaped slashes stay literal, giving yyyy/MM/dd HH:mm:ss whatever the
@@ -1106,7 +1102,7 @@ namespace NorleNor.ArmCore
 
             if (!(cmdPrefix.Except(data).Any()))
             {
-                for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+                for (int i = 0; i < data.Count() - 1; i++)
                 {
                     if (data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && data[i + 1] == CONSTANTS.CMD_UNIT_BOOTLOADER[1])
                     {
@@ -1115,21 +1111,20 @@ namespace NorleNor.ArmCore
                     }
                 }
 
-                int payloadLength1 = -1;
-                if (index >= 0 && System.Linq.Enumerable.Count(data) > index + 3)
-                    payloadLength1 = data[index + 2] + (data[index + 3] << 8) - 3;
+                int payloadLength = -1;
+                if (index >= 0 && data.Count() > index + 3)
+                    payloadLength = data[index + 2] + (data[index + 3] << 8) - 3;
 
-                if (payloadLength1 >= 0 && index + 5 + payloadLength1 <= data.Length)
+                if (payloadLength >= 0 && index + 5 + payloadLength <= data.Length)
                 {
-                    int[] payload = new int[payloadLength1];
-                    Array.Copy(data, index + 5, payload, 0, payloadLength1);
+                    int[] payload = new int[payloadLength];
+                    Array.Copy(data, index + 5, payload, 0, payloadLength);
 
                     // Each element is cut to its low byte before ASCII decoding, and bytes above
                     // 127 become '?'.
                     byte[] bData = Array.ConvertAll<int, byte>(payload, delegate(int c)
                     {
-                        byte reData = (byte)c;
-                        return reData;
+                        return (byte)c;
                     });
 
                     bootVersion = System.Text.Encoding.ASCII.GetString(bData);
@@ -1230,8 +1225,8 @@ namespace NorleNor.ArmCore
 		public override void ProcessData( int[] _data )
 		{
 			int index = -1;
-			byte[] data = ConvertIntArrayToByteArray( (int[])_data );
-            for (int i = 0; i < System.Linq.Enumerable.Count(data) - 1; i++)
+			byte[] data = ConvertIntArrayToByteArray( _data );
+            for (int i = 0; i < data.Count() - 1; i++)
 			{
 				if( data[ i ] == CONSTANTS.CMD_SUCCESS_PREFIX && data[ i + 1 ] == CONSTANTS.CMD_UNIT_CONFIG[ 1 ] )
 				{
@@ -1240,13 +1235,13 @@ namespace NorleNor.ArmCore
 				}
 			}
 
-			int payloadLength1 = -1;
+			int lengthField = -1;
 			if( index >= 0 && index + 4 < data.Length )
-				payloadLength1 = data[ index + 2 ] + ( data[ index + 3 ] << 8 );
+				lengthField = data[ index + 2 ] + ( data[ index + 3 ] << 8 );
 
-			if( payloadLength1 >= 3 && index + 5 + ( payloadLength1 - 3 ) <= data.Length )
+			if( lengthField >= 3 && index + 5 + ( lengthField - 3 ) <= data.Length )
 			{
-				byte[] payload = new byte[ payloadLength1 - 3 ];
+				byte[] payload = new byte[ lengthField - 3 ];
 				Array.Copy( data, index + 5, payload, 0, payload.Length );
 
 				byte configByte = data[ index + 3 + 1 ]; // always get the character to determine what the payload represents
@@ -1261,7 +1256,7 @@ namespace NorleNor.ArmCore
                 }
                 this.StateResolution( false );
 			}
-            else if (System.Linq.Enumerable.Count(data) > 1)
+            else if (data.Count() > 1)
             {
                 // This is reached only for replies of two or more elements; shorter ones leave the
                 // state unchanged.

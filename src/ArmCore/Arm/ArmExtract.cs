@@ -178,7 +178,7 @@ namespace NorleNor.ArmCore.Arm
                         // terminate state.
                         for (int i = 0; i < _data.Count() - 3; i++)
                         {
-                            if (_data[i] == 0x21 && _data[i + 1] == 0x0D && _data[i + 2] == 0x00 && _data[i + 3] == 0x00)
+                            if (_data[i] == CONSTANTS.CMD_SUCCESS_PREFIX && _data[i + 1] == CONSTANTS.CMD_DATA_BLOCK[1] && _data[i + 2] == 0x00 && _data[i + 3] == 0x00)
                             {
                                 this.download.blocksize = 0;
                                 break;
@@ -216,7 +216,7 @@ namespace NorleNor.ArmCore.Arm
                 {
                     // 0x3F in either of the first two values stops the extraction and
                     // unsubscribes.
-                    if (data[0] == 0x3F || data[1] == 0x3F)
+                    if (data[0] == CONSTANTS.CMD_FAILURE_PREFIX || data[1] == CONSTANTS.CMD_FAILURE_PREFIX)
                     {
                         this.ExtractionHandler();
                     }

@@ -191,7 +191,6 @@ namespace NorleNor.ArmCore.Arm
         public override void ProcessData(int[] data)
         {
             int[] result = { CONSTANTS.CMD_SUCCESS_PREFIX, CONSTANTS.CMD_HISTORY_POINTER[1] };
-            bool error = false;
 
             if (!result.Except(data).Any())
             {
@@ -203,7 +202,7 @@ namespace NorleNor.ArmCore.Arm
                         // size.
                         this.filesize = data[i + 5] + (data[i + 6] << 8) + (data[i + 7] << 16) + (data[i + 8] << 24);
                         this.download.filesize = this.filesize;
-                        this.StateTransition(error);
+                        this.StateTransition(false);
                         break;
                     }
                 }
@@ -212,7 +211,7 @@ namespace NorleNor.ArmCore.Arm
             {
                 // Writes the properties back without changing state, so the history pointer
                 // command is sent again.
-                this.StateTransition(!error);
+                this.StateTransition(true);
             }
         }
 
@@ -436,11 +435,8 @@ namespace NorleNor.ArmCore.Arm
         /// </summary>
         public override void ProcessData(int[] _data)
         {
-            CRC oCRC = new CRC();
-
             var data = _data.ToList();
 
-            int[] result = { CONSTANTS.CMD_SUCCESS_PREFIX, CONSTANTS.CMD_DATA_BLOCK[1] };
             // ArmExtract sets blocksize 0 on the end reply, and that reply itself is not stored.
             if (this.download.blocksize == 0)
             {
@@ -656,7 +652,6 @@ namespace NorleNor.ArmCore.Arm
         {
             CRC oCRC = new CRC();
             List<int> filedata = new List<int>();
-            MemoryStream msImageData = new MemoryStream();
             int i;
             // Each block is the prefix pair, then a two-value little-endian length, then that many
             // payload values.
@@ -693,8 +688,8 @@ namespace NorleNor.ArmCore.Arm
             }
 
             // Convert.ToByte throws for any value outside 0 to 255.
-            byte[] fileBYTE = Array.ConvertAll(filedata.ToArray(), Convert.ToByte);
-            var crc = oCRC.CRC16(fileBYTE, 65535);
+            byte[] fileBytes = Array.ConvertAll(filedata.ToArray(), Convert.ToByte);
+            var crc = oCRC.CRC16(fileBytes, 65535);
             // The CRC comes back low byte first.
             this.filecrc = crc[0] + (crc[1] << 8);
             this.download.filecrc = this.filecrc;
@@ -718,8 +713,6 @@ namespace NorleNor.ArmCore.Arm
             }
 
             int[] integers = byteList.ToArray();
-            byte[] bytes = new byte[integers.Length * 4];
-            System.Buffer.BlockCopy(integers, 0, bytes, 0, bytes.Length);
 
             try
             {
@@ -729,8 +722,7 @@ namespace NorleNor.ArmCore.Arm
                 using (var writer = new BinaryWriter(fs))
                     foreach (int elem in integers)
                     {
-                        byte Data = (byte)elem;
-                        writer.Write(Data);
+                        writer.Write((byte)elem);
                     }
 
                 // This is set only on success. On failure, AbsoluteFileName keeps falling back to
