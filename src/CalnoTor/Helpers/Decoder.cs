@@ -79,18 +79,12 @@ namespace NorleNor.CalnoTor.Helpers
         /// <returns></returns>
         private byte[] ReadBinaryData(string _fileName)
         {
-            byte[] read_data;
-            string fileRead = _fileName;
-            read_data = File.ReadAllBytes(fileRead);
-            return read_data;
+            return File.ReadAllBytes(_fileName);
         }
 
         private string[] ReadStringData(string _fileName)
         {
-            string[] read_data;
-            string fileRead = _fileName;
-            read_data = File.ReadAllLines(fileRead);
-            return read_data;
+            return File.ReadAllLines(_fileName);
         }
 
         /// <summary>
@@ -108,12 +102,12 @@ namespace NorleNor.CalnoTor.Helpers
                     {
                         bool found = false;
                         int versionFound = 0;
-                        // Example: tag byte 0x8D (1000 1101) gives mask 35 and lowMask 1, so the
-                        // record holds one data byte after the tag.
-                        int mask = RawData[offset] >> 2; //create 6 bit key to find tag
-                        int lowMask = RawData[offset] & 0x03; //retrieves the sent byte length from lower two bits in tag
+                        // Example: tag byte 0x8D (1000 1101) gives tagCode 35 and lengthBits 1, so
+                        // the record holds one data byte after the tag.
+                        int tagCode = RawData[offset] >> 2; //create 6 bit key to find tag
+                        int lengthBits = RawData[offset] & 0x03; //retrieves the sent byte length from lower two bits in tag
 
-                        if (velralorDataTypeDef.ContainsKey(armCodeVersion) && velralorDataTypeDef[armCodeVersion].ContainsKey(mask)) //looks in base defintion match version for 6 bit mask
+                        if (velralorDataTypeDef.ContainsKey(armCodeVersion) && velralorDataTypeDef[armCodeVersion].ContainsKey(tagCode)) //looks in base defintion match version for 6 bit mask
                         {
                             found = true;
                             versionFound = armCodeVersion;
@@ -131,7 +125,7 @@ namespace NorleNor.CalnoTor.Helpers
                             {
                                 if (keyList[j] != armCodeVersion)
                                 {
-                                    if (velralorDataTypeDef[keyList[j]].ContainsKey(mask))//default found searches backwards using descending list
+                                    if (velralorDataTypeDef[keyList[j]].ContainsKey(tagCode))//default found searches backwards using descending list
                                     {
                                         found = true;
                                         versionFound = keyList[j];
@@ -142,18 +136,18 @@ namespace NorleNor.CalnoTor.Helpers
                             if (!found) //skip anything that does not have a default found 
                             {
                                 // Together with the offset++ below, this skips the tag byte plus
-                                // its payload: lowMask 3 skips 5 bytes, lowMask 0 skips 1.
-                                offset += (lowMask == 3) ? 4 : lowMask; //check for length if data does not match any known structures only when nothing was found.
+                                // its payload: lengthBits 3 skips 5 bytes, lengthBits 0 skips 1.
+                                offset += (lengthBits == 3) ? 4 : lengthBits; //check for length if data does not match any known structures only when nothing was found.
                             }
                         }
 
                         if (found)
                         {
-                            ArmDataDefinition DefineData = velralorDataTypeDef[versionFound][mask];
+                            ArmDataDefinition DefineData = velralorDataTypeDef[versionFound][tagCode];
                             // Payload length is 0, 1 or 2, or 4 when the two bits are 3. The unit
                             // buffer adds one slot because index 0 keeps the tag byte, so records
                             // span 1, 2, 3 or 5 bytes.
-                            int len = (lowMask == 3) ? lowMask += 1 : lowMask; //check value of len and increment as needed
+                            int len = (lengthBits == 3) ? lengthBits += 1 : lengthBits; //check value of len and increment as needed
                             var unit = new byte[len + 1]; //initialize array to take data of size len (usually 1 or 4)
 
                             // A record cut off at the end of the file throws here. The inner catch
@@ -165,12 +159,12 @@ namespace NorleNor.CalnoTor.Helpers
 
                             }
 
-                            string privateTagName = DefineData.historyTagName;
+                            string historyTagName = DefineData.historyTagName;
                             // Keeps the text after the first underscore, e.g. "X_STARTUP" becomes
                             // "STARTUP". With no underscore IndexOf gives -1, so the whole name is
                             // kept.
-                            int index = privateTagName.IndexOf("_") + 1;
-                            DataTag Tag = new DataTag(privateTagName.Substring(index, privateTagName.Length - index), unit);
+                            int index = historyTagName.IndexOf("_") + 1;
+                            DataTag Tag = new DataTag(historyTagName.Substring(index, historyTagName.Length - index), unit);
                             // Any other data type leaves the value unset and keeps only rawData.
                             switch (DefineData.dataType)
                             {
@@ -241,13 +235,12 @@ namespace NorleNor.CalnoTor.Helpers
         private void ParseRmcData(string[] RawData, string ConfigFileName)
         {
             
-            string[] RawConfig = RawData;
             Stack<string> ProcessConfig = new Stack<string>();
 
             // Pushed in reverse so the pops below return lines in file order.
-            for (int i = RawConfig.Length - 1; i >=0 ; i--)
+            for (int i = RawData.Length - 1; i >=0 ; i--)
             {
-                ProcessConfig.Push(RawConfig[i]);
+                ProcessConfig.Push(RawData[i]);
             }
 
             List<string> DeviceInfo = new List<string>();
@@ -262,8 +255,7 @@ namespace NorleNor.CalnoTor.Helpers
 
             while (ProcessConfig.Count > 0)
             {
-                String LineTag = null;
-                LineTag = ProcessConfig.Peek();
+                String LineTag = ProcessConfig.Peek();
                 // Matching is exact and case-sensitive with no trimming. Any other bracketed line
                 // stays in the current section.
                 switch (LineTag)
@@ -323,9 +315,9 @@ namespace NorleNor.CalnoTor.Helpers
         /// </summary>
         Dictionary<string, Tuple<string, Int64>> DecodeRawConfigData(List<string> RawConfigData)
         {
-            Dictionary<string, RmcDataDefinition> FilteredDict1 = new Dictionary<string, RmcDataDefinition>();
-            Dictionary<string, RmcDataDefinition> FilteredDict2 = new Dictionary<string, RmcDataDefinition>();
-            Dictionary<string, RmcDataDefinition> FilteredDict3 = new Dictionary<string, RmcDataDefinition>();
+            Dictionary<string, RmcDataDefinition> slotDefinitions = new Dictionary<string, RmcDataDefinition>();
+            Dictionary<string, RmcDataDefinition> fieldDefinitions = new Dictionary<string, RmcDataDefinition>();
+            Dictionary<string, RmcDataDefinition> slotFieldDefinitions = new Dictionary<string, RmcDataDefinition>();
             List<string> multiTags = new List<string>();
             Dictionary<string, Tuple<string, Int64>> unitConfigData = new Dictionary<string, Tuple<string, Int64>>();
 
@@ -335,7 +327,7 @@ namespace NorleNor.CalnoTor.Helpers
                 {
                     try
                     {
-                        FilteredDict1.Add("Config_" + tag.Value.Offset.ToString("00"), tag.Value);
+                        slotDefinitions.Add("Config_" + tag.Value.Offset.ToString("00"), tag.Value);
                     }
                     catch (Exception e)
                     {
@@ -344,7 +336,7 @@ namespace NorleNor.CalnoTor.Helpers
                 }
                 else
                 {
-                    FilteredDict2.Add(tag.Key, tag.Value);
+                    fieldDefinitions.Add(tag.Key, tag.Value);
                     if (tag.Key.Contains("-0"))
                     {
                         multiTags.Add(tag.Key.Substring(0, tag.Key.LastIndexOf("-0")));
@@ -352,30 +344,27 @@ namespace NorleNor.CalnoTor.Helpers
                 }
             }
             
-            Dictionary<string, byte[]> selData = new Dictionary<string, byte[]>();
-            selData = RMC.GetConfig();
-
-            foreach (var line in selData)
+            foreach (var line in RMC.GetConfig())
             {
-                if (FilteredDict1.ContainsKey(line.Key))
+                if (slotDefinitions.ContainsKey(line.Key))
                 {
-                    string type = FilteredDict1[line.Key].DataType;
+                    string type = slotDefinitions[line.Key].DataType;
                     byte[] data = line.Value;
                     // Fields are every non-CTAG definition whose key contains the slot's type.
                     // They are read back to back from the slot bytes in dictionary order, and each
                     // field's Size advances pos.
                     if (multiTags.Contains(type))
                     {
-                        foreach (var innerTag in FilteredDict2)
+                        foreach (var innerTag in fieldDefinitions)
                         {
                             if (innerTag.Key.Contains(type))
                             {
-                                FilteredDict3.Add(innerTag.Key, innerTag.Value);
+                                slotFieldDefinitions.Add(innerTag.Key, innerTag.Value);
                             }
                         }
 
                         int pos = 0;
-                        foreach (var newLine in FilteredDict3)
+                        foreach (var newLine in slotFieldDefinitions)
                         {
                             try
                             {
@@ -410,13 +399,13 @@ namespace NorleNor.CalnoTor.Helpers
                         }
                         // Must be emptied for the next multi-field slot, otherwise Add throws on
                         // the keys already there.
-                        FilteredDict3.Clear();
+                        slotFieldDefinitions.Clear();
                     }
                     else
                     {
                         try
                         {
-                            string name = FilteredDict1[line.Key].TagName.Replace("CTAG_", "").ToLowerInvariant();
+                            string name = slotDefinitions[line.Key].TagName.Replace("CTAG_", "").ToLowerInvariant();
                             byte[] newData = line.Value;
                             // Reads the first 4 bytes in machine byte order. Fewer bytes throw and
                             // the slot is left out.
@@ -448,14 +437,14 @@ namespace NorleNor.CalnoTor.Helpers
         {
             if (date.Length >= 4)
             {
-                Int64 milliseconds = 0;
+                Int64 seconds = 0;
                 for (int i = 1; i < date.Length; i++)
                 {
-                    milliseconds <<= 8;
-                    milliseconds += date[i];
+                    seconds <<= 8;
+                    seconds += date[i];
 
                 }
-                return StartDate.AddSeconds(milliseconds);
+                return StartDate.AddSeconds(seconds);
             }
             return DateTime.MinValue;
         }
@@ -534,7 +523,6 @@ namespace NorleNor.CalnoTor.Helpers
                             CurrentEvent.defineEventTimeSpan();
                             CurrentEvent.EventCompleteAnalysis(def);//analysis of event
                             ListOfEvents.Add(CurrentEvent);
-                            DateTime LastTimeStamp = TagList[i - 1].GetDateTimeValue();
                             CurrentEvent = new DataEvent();
                         }
                     }

@@ -241,12 +241,12 @@ namespace NorleNor.CalnoTor.Helpers
                         {
                             if (sub_node.Attributes != null)
                             {
-                                XmlAttribute xmlA = sub_node.Attributes["Number"];
-                                if (xmlA != null)
+                                XmlAttribute numberAttribute = sub_node.Attributes["Number"];
+                                if (numberAttribute != null)
                                 {
                                     // Number must fit in a short. If several Version elements
                                     // exist, the last one sets version, tag, type and unit.
-                                    version = Int16.Parse(xmlA.Value);
+                                    version = Int16.Parse(numberAttribute.Value);
                                 }
                                 foreach (XmlNode sub_sub_node in sub_node)
                                 {
@@ -268,18 +268,18 @@ namespace NorleNor.CalnoTor.Helpers
                         }
 
                     }
-                    ArmDataDefinition defN = new ArmDataDefinition(key, tag, type, unit);
+                    ArmDataDefinition definition = new ArmDataDefinition(key, tag, type, unit);
 
                     if (velralorDataTypeDef.ContainsKey(version))
                     {
                         // A key repeated within the same version throws; the same key under
                         // different versions is allowed.
-                        velralorDataTypeDef[version].Add(key, defN);
+                        velralorDataTypeDef[version].Add(key, definition);
                     }
                     else
                     {
                         velralorDataTypeDef.Add(version, new Dictionary<int, ArmDataDefinition>());
-                        velralorDataTypeDef[version].Add(key, defN);
+                        velralorDataTypeDef[version].Add(key, definition);
 
                     }
 
@@ -289,7 +289,7 @@ namespace NorleNor.CalnoTor.Helpers
                 foreach (XmlNode node in errorCodes.ChildNodes)
                 {
                     string moduleName = null;
-                    string Error = null;
+                    string errorText = null;
                     int ModuleCode = 0;
                     int ErrorValue = 0;
 
@@ -307,7 +307,7 @@ namespace NorleNor.CalnoTor.Helpers
                         }
                         if (sub_node.Name == "Error")
                         {
-                            Error = sub_node.InnerText;
+                            errorText = sub_node.InnerText;
                         }
                         if (sub_node.Name == "ErrorValue")
                         {
@@ -318,7 +318,7 @@ namespace NorleNor.CalnoTor.Helpers
 
 
 
-                    var errorTag = Tuple.Create(moduleName, ModuleCode, Error, ErrorValue);
+                    var errorTag = Tuple.Create(moduleName, ModuleCode, errorText, ErrorValue);
                     // When two entries map to one key, the first one read is kept and later ones
                     // are dropped.
                     try
@@ -340,20 +340,19 @@ namespace NorleNor.CalnoTor.Helpers
         {
             // The module code goes above the 16 bits of the error code, e.g. module 3 and error 5
             // give 0x30005, so (1, 23) and (12, 3) keep apart.
-            int expectedKey = (moduleCode << 16) + errorCode;
-            return expectedKey;
+            return (moduleCode << 16) + errorCode;
         }
         
         /// <summary>
         /// Decodes all the error tags of the supplied events into a list of errors.
         /// </summary>
-        public List<Error> GetDataSetErrors(Models.DataEvent _errors)
+        public List<Error> GetDataSetErrors(Models.DataEvent _dataEvent)
         { 
             List<Error> errorList = new List<Error>();
             // TagList must hold at least eventCt entries.
-            for (int i = 0; i < _errors.eventCt; i++)
+            for (int i = 0; i < _dataEvent.eventCt; i++)
             {
-                if (_errors.TagList[i].dataName == "ERROR")
+                if (_dataEvent.TagList[i].dataName == "ERROR")
                 {
                     long severity = 0;
                     long persistence = 0;
@@ -361,7 +360,7 @@ namespace NorleNor.CalnoTor.Helpers
                     long errorCode = 0;
                     long rawErrorValue = 0;                
                     
-                    Models.DataTag data = _errors.TagList[i];
+                    Models.DataTag data = _dataEvent.TagList[i];
                     rawErrorValue = data.GetDataValue();
 
 

@@ -212,19 +212,19 @@ namespace NorleNor.CalnoTor.Models
         public void ProcessCollection()
         {
             // Generic Values
-            foreach (DataEvent have in dataCollection)
+            foreach (DataEvent _dataEvent in dataCollection)
             {
-                batteryInsertionsCt += have.batteryInsertionsCt;
-                wallAdapterCt += have.wallAdapterCt;
-                compressionsCt += have.compressionsCt;
-                totalCompressionsCt += have.totalCompressionsCt;
-                errorCt += have.errorCt;
-                eventCt += have.eventCt;
-                errors.AddRange(have.errors);
-                timeCompressing += have.timeCompressing;
-                timePaused += have.timePaused;
+                batteryInsertionsCt += _dataEvent.batteryInsertionsCt;
+                wallAdapterCt += _dataEvent.wallAdapterCt;
+                compressionsCt += _dataEvent.compressionsCt;
+                totalCompressionsCt += _dataEvent.totalCompressionsCt;
+                errorCt += _dataEvent.errorCt;
+                eventCt += _dataEvent.eventCt;
+                errors.AddRange(_dataEvent.errors);
+                timeCompressing += _dataEvent.timeCompressing;
+                timePaused += _dataEvent.timePaused;
                 // fileType ends up as the source type of the last event.
-                fileType = have.SourceType;
+                fileType = _dataEvent.SourceType;
             }
             // With no events this is DateTime.MinValue minus DateTime.MaxValue, which is a large
             // negative span.
@@ -275,7 +275,7 @@ namespace NorleNor.CalnoTor.Models
         /// </summary>
         public List<TagHeaders> TagList2StringList(object _dataTag = null)
         {
-            List<TagHeaders> lList = new List<TagHeaders>();
+            List<TagHeaders> headerList = new List<TagHeaders>();
             TagHeaders headerPair = new TagHeaders();
             List<DataTag> _dataTags = new List<DataTag>();
             if (_dataTag == null)
@@ -307,7 +307,7 @@ namespace NorleNor.CalnoTor.Models
                             // The escaped slashes print a literal '/' rather than the culture's
                             // date separator.
                             headerPair.data = correspondingError.timestamp.ToString("yyyy\\/MM\\/dd HH:mm:ss");
-                            lList.Add(headerPair);
+                            headerList.Add(headerPair);
                         }
                     }
                 }
@@ -316,25 +316,25 @@ namespace NorleNor.CalnoTor.Models
                     headerPair = new TagHeaders();
                     headerPair.dataType = tag.dataName;
                     headerPair.data = tag.GetDateTimeValue().ToString("yyyy\\/MM\\/dd HH:mm:ss");
-                    lList.Add(headerPair);
+                    headerList.Add(headerPair);
                 }
                 else if (tag.dataType.Contains("decimal")) //if tag is an integer
                 {
                     headerPair = new TagHeaders();
                     headerPair.dataType = tag.dataName;
                     headerPair.data = tag.GetDataValue().ToString();
-                    lList.Add(headerPair);
+                    headerList.Add(headerPair);
                 }
                 else
                 {
                     headerPair = new TagHeaders();
                     headerPair.dataType = tag.dataName;
                     headerPair.data = "EVENT";
-                    lList.Add(headerPair);
+                    headerList.Add(headerPair);
                 }
 
             }
-            return lList;
+            return headerList;
         }
 
     }

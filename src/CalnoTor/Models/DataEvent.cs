@@ -74,8 +74,7 @@ namespace NorleNor.CalnoTor.Models
         {
             // The event needs at least one tag with dataType "timestamp". Otherwise the find
             // returns null and GetDateTimeValue throws NullReferenceException.
-            var tempDp = new DataTag("timestamp");
-            tempDp = FindFirstTimeStamp();
+            var tempDp = FindFirstTimeStamp();
             startEventDate = tempDp.GetDateTimeValue();
             tempDp = FindLastTimeStamp();
             endEventDate = tempDp.GetDateTimeValue();
@@ -154,16 +153,16 @@ namespace NorleNor.CalnoTor.Models
             //RML
             entry = new DataTag("COMPRESSIONS_TALLY");
             entry.dataType = "decimal";
-            Int64 sum_count2 = sum_count;
+            Int64 tally_count = sum_count;
             // RML data carries a running COMPRESSIONS_TALLY, so this event's count is the last
             // tally minus the first. For example, 1350 - 1200 = 150. Without a tally tag the sum
             // stands.
             if (TagList.Exists(dP => dP.dataName == entry.dataName))
-                sum_count2 = TagList.FindLast(dP => dP.dataName == entry.dataName).GetDataValue() - TagList.Find(dP => dP.dataName == entry.dataName).GetDataValue();
+                tally_count = TagList.FindLast(dP => dP.dataName == entry.dataName).GetDataValue() - TagList.Find(dP => dP.dataName == entry.dataName).GetDataValue();
             // When the two results differ, the tally difference is returned. The sum is returned
             // only when both agree.
-            if (sum_count != sum_count2)
-                return sum_count2;
+            if (sum_count != tally_count)
+                return tally_count;
             else
                 return sum_count;
         }
@@ -188,13 +187,11 @@ namespace NorleNor.CalnoTor.Models
 
         public DataTag FindFirstTimeStamp()
         {
-            DataTag temp = TagList.Find(tempDP => tempDP.dataType == "timestamp");
-            return temp;
+            return TagList.Find(tempDP => tempDP.dataType == "timestamp");
         }
         public DataTag FindLastTimeStamp()
         {
-            DataTag temp = TagList.FindLast(tempDP => tempDP.dataType == "timestamp");
-            return temp;
+            return TagList.FindLast(tempDP => tempDP.dataType == "timestamp");
         }
         public List<TagHeaders> TagList2StringList(Object _dataTag = null)
         {
@@ -280,51 +277,51 @@ namespace NorleNor.CalnoTor.Models
         public void CompressionTime()
         {
             // Only tags that change the run state or carry a count are kept, in TagList order.
-            List<DataTag> method_1List = new List<DataTag>();
+            List<DataTag> runStateTags = new List<DataTag>();
             foreach (DataTag tag in this.TagList)
             {
                 switch (tag.dataName)
                 {
                     case "STARTUP":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "RUN_CONTINUOUS":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "RUN_PROTOCOL":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "ERROR":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "PAUSE_BUTTON":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "UNIT_SHUT_DOWN":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "HIBERNATION":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "RESTART":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "COMPRESSIONS":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "BATTERY_UNPLUGGED":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                     case "BATTERY_PLUGGED_IN":
-                        method_1List.Add(tag);
+                        runStateTags.Add(tag);
                         break;
                 }
 
             }
             // With fewer than two such tags, historyDataPoints keeps its previous value, which
             // starts out empty.
-            if (method_1List.Count > 1)
-                CalculateCompressionTime(method_1List);
+            if (runStateTags.Count > 1)
+                CalculateCompressionTime(runStateTags);
         }
         //colorado arts
         private void CalculateCompressionTime(List<DataTag> tDT, bool stuff)
@@ -602,10 +599,10 @@ namespace NorleNor.CalnoTor.Models
                         if (compression[i].Item3 == 1)//and 1 compression event
                         {
                             //increment that old event by 1
-                            var newVal = temp[val_run].Item2;
-                            var newVal2 = temp[val_run].Item3;
-                            var newVal3 = temp[val_run].Item1;
-                            temp[val_run] = Tuple.Create(newVal3, newVal, (newVal2 + compression[i].Item3));
+                            var runLabel = temp[val_run].Item2;
+                            var runCompressions = temp[val_run].Item3;
+                            var runTime = temp[val_run].Item1;
+                            temp[val_run] = Tuple.Create(runTime, runLabel, (runCompressions + compression[i].Item3));
                             //replace old event's time and don't place this event in the list
                         }
                         else
@@ -631,14 +628,13 @@ namespace NorleNor.CalnoTor.Models
 
         public Boolean DataPacketExists(DataTag _dataPacket, Boolean contentMatch = false)
         {
-            var tempPacket = _dataPacket;
             // With contentMatch, a tag must match both name and timestamp. Without it, the name
             // alone is enough.
             if (contentMatch)
             {
                 foreach (DataTag dataPoint in this.TagList)
                 {
-                    if (dataPoint.dataName == tempPacket.dataName && dataPoint.GetDateTimeValue() == tempPacket.GetDateTimeValue())
+                    if (dataPoint.dataName == _dataPacket.dataName && dataPoint.GetDateTimeValue() == _dataPacket.GetDateTimeValue())
                         return true;
                 }
             }
@@ -646,7 +642,7 @@ namespace NorleNor.CalnoTor.Models
             {
                 foreach (DataTag dataPoint in this.TagList)
                 {
-                    if (dataPoint.dataName == tempPacket.dataName)
+                    if (dataPoint.dataName == _dataPacket.dataName)
                         return true;
                 }
             }

@@ -266,8 +266,7 @@ namespace NorleNor.CalnoTor.Models
             List<double> battData = new List<double>();
             foreach(double d in battery_data)
             {
-                double mVData = d;
-                battData.Add(Translate_mV(mVData));
+                battData.Add(Translate_mV(d));
             }
             return battData;
         }

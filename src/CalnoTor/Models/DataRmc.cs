@@ -50,19 +50,19 @@ namespace NorleNor.CalnoTor.Models
                 {
                     // The value is only the text between the first and second '='. For example,
                     // "A=1=2" stores key "A" with value "1".
-                    var temp_1 = s.Split('=');
+                    var parts = s.Split('=');
                     // The value is a space-separated list of hex bytes. For example, "K=0A FF"
                     // becomes {0x0A, 0xFF}. A token that is not hex throws FormatException, and
                     // one above FF throws OverflowException.
-                    var temp_2 = temp_1[1].Split(' ');
-                    var temp_3 = new List<Byte>();
-                    foreach (String a in temp_2)
+                    var hexTokens = parts[1].Split(' ');
+                    var bytes = new List<Byte>();
+                    foreach (String token in hexTokens)
                     {
                         // Repeated or trailing spaces leave empty tokens, which are skipped here.
-                        if (!string.IsNullOrWhiteSpace(a.Trim()))
-                            temp_3.Add(Convert.ToByte(a, 16));
+                        if (!string.IsNullOrWhiteSpace(token.Trim()))
+                            bytes.Add(Convert.ToByte(token, 16));
                     }
-                    rawConfig.Add(temp_1[0], temp_3.ToArray());
+                    rawConfig.Add(parts[0], bytes.ToArray());
                 }
             }
         }
@@ -90,8 +90,8 @@ namespace NorleNor.CalnoTor.Models
             {
                 if (s.Contains("="))
                 {
-                    var temp_1 = s.Split('=');
-                    basic.Add(temp_1[0], temp_1[1]);
+                    var parts = s.Split('=');
+                    basic.Add(parts[0], parts[1]);
                 }
             }
         }
@@ -114,8 +114,8 @@ namespace NorleNor.CalnoTor.Models
             {
                 if (s.Contains("="))
                 {
-                    var temp_1 = s.Split('=');
-                    logSession.Add(temp_1[0], temp_1[1]);
+                    var parts = s.Split('=');
+                    logSession.Add(parts[0], parts[1]);
                 }
             }
 
@@ -139,8 +139,8 @@ namespace NorleNor.CalnoTor.Models
             {
                 if (s.Contains("="))
                 {
-                    var temp_1 = s.Split('=');
-                    historySession.Add(temp_1[0], temp_1[1]);
+                    var parts = s.Split('=');
+                    historySession.Add(parts[0], parts[1]);
                 }
             }
         }
@@ -163,8 +163,8 @@ namespace NorleNor.CalnoTor.Models
             {
                 if (s.Contains("="))
                 {
-                    var temp_1 = s.Split('=');
-                    device.Add(temp_1[0], temp_1[1]);
+                    var parts = s.Split('=');
+                    device.Add(parts[0], parts[1]);
                 }
             }
         }

@@ -32,9 +32,9 @@ namespace NorleNor.CalnoTor.Models
             this.dataName = _dataName;
         }
 
-        public DataTag(string _dataTypeName, byte[] _rawData)
+        public DataTag(string _dataName, byte[] _rawData)
         {
-            dataName = _dataTypeName;
+            dataName = _dataName;
             rawData = _rawData;
         }
 
