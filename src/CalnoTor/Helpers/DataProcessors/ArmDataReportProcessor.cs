@@ -172,7 +172,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             DateTime minTime = _minvalue;
             DateTime maxTime = _maxvalue;
             TimeSpan totalEventTime = maxTime - minTime;
-            int numberOfPlots = (int)Math.Ceiling((double)totalEventTime.TotalMinutes / minutesPerPlot);
+            int numberOfPlots = (int)Math.Ceiling(totalEventTime.TotalMinutes / minutesPerPlot);
             List<PlotModel> pmList = new List<PlotModel>();
             for (int x = 0; x < numberOfPlots; x++)
             {
@@ -221,11 +221,10 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
 
                 foreach (DataTag tag in STARTUPTags)
                 {
-                    DateTime tempTest = tag.GetDateTimeValue();
                     // A tag whose raw time equals the plot start is moved one second later. The
                     // change is written into the tag itself, so it persists for later plots and
                     // for any other caller using selectedEvent.
-                    if (tempTest.Equals(minTime))
+                    if (tag.GetDateTimeValue().Equals(minTime))
                         tag.SetDateTimeValue(tag.GetDateTimeValue().AddSeconds(1));
                     // The window is half-open, from minTime up to but not including maxTime. A
                     // marker on a plot boundary is therefore drawn only in the later plot.
@@ -247,8 +246,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 }
                 foreach (DataTag tag in SHUTDOWNTags)
                 {
-                    DateTime tempTest = tag.GetDateTimeValue();
-                    if (tempTest.Equals(minTime))
+                    if (tag.GetDateTimeValue().Equals(minTime))
                         tag.SetDateTimeValue(tag.GetDateTimeValue().AddSeconds(1));
                     if (TimeDefinition(tag.GetDateTimeValue()) >= minTime && TimeDefinition(tag.GetDateTimeValue()) < maxTime)
                     {
@@ -271,8 +269,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 // drawn at all.
                 foreach (DataTag tag in Timelinetags)
                 {
-                    DateTime tempTest = tag.GetDateTimeValue();
-                    if (tempTest.Equals(minTime))
+                    if (tag.GetDateTimeValue().Equals(minTime))
                         tag.SetDateTimeValue(tag.GetDateTimeValue().AddSeconds(1));
                     if (TimeDefinition(tag.GetDateTimeValue()) >= minTime && TimeDefinition(tag.GetDateTimeValue()) < maxTime)
                     {
@@ -363,7 +360,6 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 Background = OxyColors.White
             };
             exporter.Export(model, image);
-            string imageString;
             if (image != null)
             {
                 int byteLength = (int)image.Length;
@@ -373,8 +369,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
 
                 image.Read(bytes, 0, byteLength);
 
-                imageString = "base64:" + Convert.ToBase64String(bytes);
-                return imageString;
+                return "base64:" + Convert.ToBase64String(bytes);
             }
             return "";
         }
@@ -402,12 +397,12 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             catAxis.Labels.Add("PROTOCOL");
             catAxis.Labels.Add("CONTINUOUS");
 
-            LinearAxis axisY = new LinearAxis();
-            axisY.Position = AxisPosition.Bottom;
-            axisY.TextColor = OxyColors.Transparent;
-            axisY.TicklineColor = OxyColors.Transparent;
+            LinearAxis valueAxis = new LinearAxis();
+            valueAxis.Position = AxisPosition.Bottom;
+            valueAxis.TextColor = OxyColors.Transparent;
+            valueAxis.TicklineColor = OxyColors.Transparent;
             // A maximum of 110 keeps the line at 100 and its label inside the plot area.
-            axisY.Maximum = 110;
+            valueAxis.Maximum = 110;
 
 
             LineStyle lineStyle = LineStyle.LongDash;
@@ -450,14 +445,14 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 StrokeThickness = 2,
                 TextOrientation = AnnotationTextOrientation.Horizontal,
                 TextPadding = 5,
-                Text = string.Format("{0}", "PAUSE BUTTON"),
+                Text = "PAUSE BUTTON",
             });
 
 
 
             plotmodel.Series.Add(seriesBAR1);
             plotmodel.Axes.Add(catAxis);
-            plotmodel.Axes.Add(axisY);
+            plotmodel.Axes.Add(valueAxis);
 
             return plotmodel;
         }
@@ -513,24 +508,24 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
         /// </summary>
         public TimeSpan DetermineStartCompressionEvent(DateTime StartCompressionDateTime)
         {
-            var ret_value = new TimeSpan(0);
+            var gap = new TimeSpan(0);
 
-            var ADJD = selectedEvent.GetTagList();
+            var tags = selectedEvent.GetTagList();
             // This finds the first tag whose name contains "RUN", and it relies on list order
             // being chronological. A RUN tag at index 0 also leads to zero.
-            var RUN = ADJD.FindIndex(dt => dt.dataName.Contains("RUN"));
-            if (RUN > 0)
+            var runIndex = tags.FindIndex(dt => dt.dataName.Contains("RUN"));
+            if (runIndex > 0)
             {
                 // Keeps tags up to and including the RUN tag, so only presses before it count.
-                ADJD = ADJD.GetRange(0, RUN + 1);
-                if (ADJD.FindLast(dt => dt.dataName == "ADJUST_DOWN_BUTTON") != null)
+                tags = tags.GetRange(0, runIndex + 1);
+                if (tags.FindLast(dt => dt.dataName == "ADJUST_DOWN_BUTTON") != null)
                 {
-                    DateTime timeTagValue = TimeDefinition(ADJD.FindLast(dt => dt.dataName == "ADJUST_DOWN_BUTTON").GetDateTimeValue());
-                    ret_value = StartCompressionDateTime.Subtract(timeTagValue);
+                    DateTime timeTagValue = TimeDefinition(tags.FindLast(dt => dt.dataName == "ADJUST_DOWN_BUTTON").GetDateTimeValue());
+                    gap = StartCompressionDateTime.Subtract(timeTagValue);
                 }
-                if (ret_value.TotalMilliseconds > 0)
+                if (gap.TotalMilliseconds > 0)
                 {
-                    return ret_value;
+                    return gap;
                 }
             }
             return new TimeSpan(0);

@@ -179,8 +179,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             {
                 // List.Find returns null when no key matches, so .Item2 throws and the field keeps
                 // its default.
-                String data = GetRmcData().Find(armcv => armcv.Item1.Contains("App_Version")).Item2;
-                norleNorVersion = data.ToString();
+                norleNorVersion = GetRmcData().Find(entry => entry.Item1.Contains("App_Version")).Item2;
             }
             catch (Exception)
             {
@@ -227,8 +226,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 string fullPath = log[0].Item2;
                 // "C:\data\case1.rml" (or Mono's "/data/case1.rml") becomes "case1.rml". With no
                 // separator, LastIndexOfAny gives -1, so the whole string is kept.
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-                rmlFileName = strippedFile;
+                rmlFileName = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 return;
             }
 
@@ -242,8 +240,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             if (history.Count > 0)
             {
                 string fullPath = history[0].Item2;
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-                rmhFileName = strippedFile;
+                rmhFileName = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 return;
             }
 
@@ -257,8 +254,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 // The indexer throws KeyNotFoundException if the key is absent, leaving the name
                 // empty.
                 string fullPath = rmc.GetBasic()["File_name"];
-                string strippedFile = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-                rmcFileName = strippedFile;
+                rmcFileName = fullPath.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             }
             catch (Exception)
             {
@@ -271,9 +267,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             try
             {
                 byte[] output = rmc.GetConfig()["Config_30"];
-                byte[] stripped = output;
                 // The whole byte array is decoded, including any trailing zero bytes it holds.
-                deviceName = System.Text.Encoding.UTF8.GetString(stripped);
+                deviceName = System.Text.Encoding.UTF8.GetString(output);
             }
             catch (Exception)
             {
@@ -330,8 +325,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             try
             {
                 // This is an exact key match, unlike the substring lookups above.
-                String rawData = GetRmcData().Find(d => d.Item1 == "Current_compressions").Item2;
-                deviceLifetimeCompressions = rawData;
+                deviceLifetimeCompressions = GetRmcData().Find(d => d.Item1 == "Current_compressions").Item2;
             }
             catch (Exception)
             {
@@ -369,11 +363,11 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
         {
             try
             {
-                Tuple<String, long> compyRate = GetRmcConfig()["ArmProtocolConfig-1"];
-                Tuple<String, long> breathyRate = GetRmcConfig()["ArmProtocolConfig-5"];
+                Tuple<String, long> compressionsPerCycle = GetRmcConfig()["ArmProtocolConfig-1"];
+                Tuple<String, long> breathsPerCycle = GetRmcConfig()["ArmProtocolConfig-5"];
 
                 // Both keys must exist, or the mode stays empty. Values 30 and 2 give "30:2".
-                protocolMode = string.Format("{0}:{1}", compyRate.Item2, breathyRate.Item2);
+                protocolMode = string.Format("{0}:{1}", compressionsPerCycle.Item2, breathsPerCycle.Item2);
             }
             catch (Exception)
             {
@@ -437,10 +431,10 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             return DictionaryToList(rmc.GetLogSession());
         }
 
-        private List<Tuple<String, String>> DictionaryToList(Dictionary<String, String> _tDict)
+        private List<Tuple<String, String>> DictionaryToList(Dictionary<String, String> dictionary)
         {
             List<Tuple<String, String>> list = new List<Tuple<String, String>>();          
-            foreach (KeyValuePair<String, String> pair in _tDict)
+            foreach (KeyValuePair<String, String> pair in dictionary)
             {
                 list.Add(Tuple.Create(pair.Key, pair.Value));
             }

@@ -135,7 +135,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                 pressureSeries = new LineSeries();
                 // Default settings for the plot and series
                 OxyPlot.OxyColor seriesCol = OxyPlot.OxyColors.Gray;
-                Double timeSpan = 0.0;
+                Double pauseMilliseconds = 0.0;
                 DateTime startDateTime = TimeDefinition(eventStartDate);
                 // The plot window is widened by 15 s on each side of the event.
                 DateTime endDateTime = TimeDefinition(eventEndDate);
@@ -178,24 +178,23 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                             TimeSpan pauseSpan = previousTimeStamp.Subtract(currentLineDate);
                             // A pause is the gap from the end of the previous simulated run to the
                             // start of this record. Gaps under 1 s are ignored.
-                            timeSpan = pauseSpan.TotalMilliseconds;
-                            if (timeSpan >= 1000 && currentLineDate != DateTime.MinValue){
-                                totalTimePaused += TimeSpan.FromMilliseconds(timeSpan);
+                            pauseMilliseconds = pauseSpan.TotalMilliseconds;
+                            if (pauseMilliseconds >= 1000 && currentLineDate != DateTime.MinValue){
+                                totalTimePaused += TimeSpan.FromMilliseconds(pauseMilliseconds);
                                 try{
                                     // Consecutive gaps merge into one PAUSE entry, so 4,000 and
                                     // 2,500 ms become 6,500 ms. The catch covers an empty list,
                                     // where index -1 throws.
                                     Tuple<String, Double> last = CompressionOverViewData[CompressionOverViewData.Count - 1];
                                     if (last.Item1 == "PAUSE"){
-                                        Double num = last.Item2;
-                                        CompressionOverViewData[CompressionOverViewData.Count - 1] = Tuple.Create("PAUSE", num + timeSpan);
+                                        CompressionOverViewData[CompressionOverViewData.Count - 1] = Tuple.Create("PAUSE", last.Item2 + pauseMilliseconds);
                                     }
                                     else{
-                                        CompressionOverViewData.Add(Tuple.Create("PAUSE", timeSpan));
+                                        CompressionOverViewData.Add(Tuple.Create("PAUSE", pauseMilliseconds));
                                     }
                                 }
                                 catch{
-                                    CompressionOverViewData.Add(Tuple.Create("PAUSE", timeSpan));
+                                    CompressionOverViewData.Add(Tuple.Create("PAUSE", pauseMilliseconds));
                                 }
                             }
 
@@ -233,8 +232,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                                 for (Int32 i = 0; i < plots.Count; i++){
                                     Double pMax = plots[i].Axes.First(ax => ax.IsXyAxis().Equals(true)).Maximum;
                                     Double pMin = plots[i].Axes.First(ax => ax.IsXyAxis().Equals(true)).Minimum;
-                                    Double cN = DateTimeAxis.ToDouble(timestamp);
-                                    if (cN < pMax && cN > pMin){
+                                    Double compressionEnd = DateTimeAxis.ToDouble(timestamp);
+                                    if (compressionEnd < pMax && compressionEnd > pMin){
                                         plotIndex = i;
                                     }
                                 }
@@ -281,21 +280,21 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                     DateTime startCompressions = TimeDefinition(history.Find(dt => dt.Item2.Contains("RUN")).Item1);
                     // startCompressions is the first RUN entry in the filtered history. If there
                     // is none, the Find above returns null and reading Item1 throws.
-                    TimeSpan _espan = DetermineStartCompressionEvent(startCompressions);
-                    // Spans from that start, moved back by _espan, to the end of the last
-                    // simulated compression.
-                    activeDuration = currentLineDate - startCompressions.Subtract(_espan);
+                    TimeSpan timeToFirstCompression = DetermineStartCompressionEvent(startCompressions);
+                    // Spans from that start, moved back by timeToFirstCompression, to the end of
+                    // the last simulated compression.
+                    activeDuration = currentLineDate - startCompressions.Subtract(timeToFirstCompression);
 
                     // Determine pause time as active duration minus compression time, plus the natural protocol pauses.
-                    Int32 numPauses = protocolCompressionCount / 30 * 3000; // 30 compressions, 3 seconds.
+                    Int32 protocolPauseMilliseconds = protocolCompressionCount / 30 * 3000; // 30 compressions, 3 seconds.
                     // Integer division drops partial blocks, so 59 protocol compressions count one
                     // 3,000 ms pause. For example, 60,000 ms active with 60 protocol compressions
                     // gives 60,000 − 60 × 594 + 6,000 = 30,360 ms.
-                    totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 594) + numPauses);
+                    totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 594) + protocolPauseMilliseconds);
                     if (totalTimePaused.TotalMilliseconds < 0){
-                        // A negative estimate is clamped to zero, and then _espan is added.
+                        // A negative estimate is clamped to zero, then timeToFirstCompression is added.
                         totalTimePaused = TimeSpan.Zero;
-                        totalTimePaused = totalTimePaused.Add(_espan);
+                        totalTimePaused = totalTimePaused.Add(timeToFirstCompression);
                     }
 
                     // This is the point where the field receives the data the pie charts use.
@@ -341,12 +340,12 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
         /// <summary>
         /// Filter history data to account for monotone RUN code and data collection errors.
         /// </summary>
-        /// <param name="compression"></param>
+        /// <param name="history"></param>
         /// <returns></returns>
-        private List<Tuple<DateTime, String, Double>> filterHistoryCompressions(List<Tuple<DateTime, String, Double>> compression){
+        private List<Tuple<DateTime, String, Double>> filterHistoryCompressions(List<Tuple<DateTime, String, Double>> history){
             // This aliases the argument, which here is the DataCollection's own history list, so
             // the edits below change that list too.
-            List<Tuple<DateTime, String, Double>> _histCompression = compression;
+            List<Tuple<DateTime, String, Double>> _histCompression = history;
             Int32 i;
             // The bounds keep i − 1 and i + 1 in range. Lists with fewer than three rows skip this
             // step.
@@ -363,9 +362,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
 
                     Double val = _histCompression[i + 1].Item3 + _histCompression[i - 1].Item3;
                     DateTime stmp = _histCompression[i - 1].Item1;
-                    String col = compression[i + 1].Item2;
-                    _histCompression[i - 1] = new Tuple<DateTime, String, Double>(stmp, col, val);
-                    _histCompression[i + 1] = new Tuple<DateTime, String, Double>(_histCompression[i].Item1, col, 0);
+                    String action = history[i + 1].Item2;
+                    _histCompression[i - 1] = new Tuple<DateTime, String, Double>(stmp, action, val);
+                    _histCompression[i + 1] = new Tuple<DateTime, String, Double>(_histCompression[i].Item1, action, 0);
 
                 }
             }
@@ -375,8 +374,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
 
             #region Consolidation of Runs
             // Remove all same run sequences.  
-            List<Tuple<DateTime, String, Double>> histCsec = new List<Tuple<DateTime, String, Double>>();
-            List<Int32> errindex = new List<Int32>();
+            List<Tuple<DateTime, String, Double>> consolidated = new List<Tuple<DateTime, String, Double>>();
+            List<Int32> errorRunIndexes = new List<Int32>();
             DateTime runTime = DateTime.MinValue;
             String runAction = "";
             Double runAmount = 0;
@@ -386,11 +385,11 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
             foreach (Tuple<DateTime, String, Double> row in _histCompression){
                 if (!row.Item2.Contains("RUN")){
                     if (runTime == DateTime.MinValue){
-                        histCsec.Add(row);
+                        consolidated.Add(row);
                     }
                     else{
-                        histCsec.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
-                        histCsec.Add(row);
+                        consolidated.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
+                        consolidated.Add(row);
                         runTime = DateTime.MinValue;
                         runAction = "";
                         runAmount = 0;
@@ -399,9 +398,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                     if (row.Item2.Contains("ERROR")){
                         // Records the latest run already written. Each error adds an entry, so two
                         // errors after the same run take 2 from its count.
-                        Int32 backResult = histCsec.FindLastIndex(dt => dt.Item2.Contains("RUN"));
+                        Int32 backResult = consolidated.FindLastIndex(dt => dt.Item2.Contains("RUN"));
                         if (backResult >= 0){
-                            errindex.Add(backResult);
+                            errorRunIndexes.Add(backResult);
                         }
                     }
                 }
@@ -417,24 +416,24 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors{
                 }
                 else{
                     // A different run writes out the pending one and takes its place.
-                    histCsec.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
+                    consolidated.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
                     runTime = row.Item1;
                     runAction = row.Item2;
                     runAmount = row.Item3;
                 }
             }
             if (runTime != DateTime.MinValue){
-                histCsec.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
+                consolidated.Add(new Tuple<DateTime, String, Double>(runTime, runAction, runAmount));
             }
 
-            foreach (Int32 errIndex in errindex){
+            foreach (Int32 errIndex in errorRunIndexes){
                 if (errIndex >= 0){
-                    Double amount = histCsec[errIndex].Item3 - 1; // Subtract out the 1 second inbetween here.
-                    histCsec[errIndex] = new Tuple<DateTime, String, Double>(histCsec[errIndex].Item1, histCsec[errIndex].Item2, amount);
+                    Double amount = consolidated[errIndex].Item3 - 1; // Subtract out the 1 second inbetween here.
+                    consolidated[errIndex] = new Tuple<DateTime, String, Double>(consolidated[errIndex].Item1, consolidated[errIndex].Item2, amount);
                 }
             }
             #endregion
-            return histCsec;
+            return consolidated;
         }
 
         /// <summary>

@@ -96,11 +96,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                 DataPoint compressionEndDataPoint = graphableData.FindLast(d => d.ContainsCompressionData);
                 DataPoint compressionStartDataPoint = graphableData.Find(d => d.ContainsCompressionData);
 
-                // Named the other way round: compressionStartDate holds the last compression's
-                // time and compressionEndDate the first. The pause window and activeDuration below
-                // depend on this.
-                DateTime compressionStartDate = TimeDefinition(compressionEndDataPoint.timestamp);
-                DateTime compressionEndDate = TimeDefinition(compressionStartDataPoint.timestamp);
+                DateTime lastCompressionDate = TimeDefinition(compressionEndDataPoint.timestamp);
+                DateTime firstCompressionDate = TimeDefinition(compressionStartDataPoint.timestamp);
 
                 List<PlotModel> compressionPlots = new List<PlotModel>();
 
@@ -115,11 +112,11 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                     compressionDataLogSerie.Color = currentColor;
 
                     string PauseType = "";
-                    DateTime compressionInterval = new DateTime();
+                    DateTime previousComprTimestamp = new DateTime();
 
-                    double holder = 0;
+                    double compressionDepth = 0;
                     double cumulativeCompressionDepth = 0;
-                    int polyfyeridx = -1;
+                    int seriesPlotIndex = -1;
                     double timeLastPointInMilliseconds = 0;
                     double totalCompressionTimeInMilliseconds = 0;
                     int numProtocolCompressions = 0;
@@ -159,19 +156,19 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                     }
                                 }
                             }
-                            // The open series is flushed to the previous plot before polyfyeridx
+                            // The open series is flushed to the previous plot before seriesPlotIndex
                             // moves on. Swapping these two steps would put the series in the wrong
                             // plot.
-                            if (currentGraphRange != polyfyeridx && currentGraphRange >= 0 && (compressionDataLogSerie.Points.Count > 0))
+                            if (currentGraphRange != seriesPlotIndex && currentGraphRange >= 0 && (compressionDataLogSerie.Points.Count > 0))
                             {
                                 compressionDataLogSerie.Color = currentColor;
-                                compressionPlots[polyfyeridx].Series.Add(compressionDataLogSerie);
+                                compressionPlots[seriesPlotIndex].Series.Add(compressionDataLogSerie);
                                 compressionDataLogSerie = new LineSeries();
 
                             }
                             if (currentGraphRange >= 0)
                             {
-                                polyfyeridx = currentGraphRange;
+                                seriesPlotIndex = currentGraphRange;
                             }
 
                             if (currentGraphRange > -1)
@@ -182,9 +179,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                 {
                                     // Credits the previous compression's duration to the current
                                     // PauseType segment, and only when that compression's averaged
-                                    // depth (holder) was above 1. On an empty list the index is -1
+                                    // depth was above 1. On an empty list the index is -1
                                     // and throws, so the catch starts the list.
-                                    if (timeLastPointInMilliseconds > 0 && holder > 1)
+                                    if (timeLastPointInMilliseconds > 0 && compressionDepth > 1)
                                     {
                                         if (CompressionOverViewData[CompressionOverViewData.Count - 1].Item1 == PauseType)
                                         {
@@ -205,20 +202,20 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                 // A timestamp equal to the previous one is pushed forward by one
                                 // compression period, so the point is not plotted on top of the
                                 // last.
-                                if (compressionInterval.Equals(currentComprTimestamp))
+                                if (previousComprTimestamp.Equals(currentComprTimestamp))
                                 {
                                     currentComprTimestamp = currentComprTimestamp.AddMilliseconds(msFor1Compression);
                                 }
                                 else
                                 {
-                                    double pauseTime = currentComprTimestamp.Subtract(compressionInterval).TotalMilliseconds;
+                                    double pauseTime = currentComprTimestamp.Subtract(previousComprTimestamp).TotalMilliseconds;
                                     double adjustedPauseTime = pauseTime - msFor1Compression;
                                     // A gap counts as a pause only when it is at least 1000 ms
                                     // beyond one compression period and the point falls between
                                     // the first compression plus 1 s and the last compression. The
                                     // first point always falls outside this window, so the default
-                                    // starting compressionInterval never yields a pause.
-                                    if ((currentComprTimestamp >= compressionEndDate.AddSeconds(1) && currentComprTimestamp <= compressionStartDate) && (adjustedPauseTime >= 1000))
+                                    // starting previousComprTimestamp never yields a pause.
+                                    if ((currentComprTimestamp >= firstCompressionDate.AddSeconds(1) && currentComprTimestamp <= lastCompressionDate) && (adjustedPauseTime >= 1000))
                                     {
                                         manualPauses += TimeSpan.FromMilliseconds(adjustedPauseTime);
 
@@ -248,8 +245,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                     }
                                 }
 
-                                compressionInterval = currentComprTimestamp;
-                                holder = 0;
+                                previousComprTimestamp = currentComprTimestamp;
+                                compressionDepth = 0;
 
 
                                 List<double> listOfPositions = new List<double>();
@@ -266,14 +263,14 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                 // Compression Top to Bottom duration (ms)
                                 currentComprTimestamp = currentComprTimestamp.AddMilliseconds(compressionSet.Stroke_down_duration / 100.0);
                                 currentPosition = FilterCompressionTimeData((compressionSet.Stroke_down_position * PostionScalarAdjustment) - initialCompressionDepth);
-                                holder += currentPosition;
+                                compressionDepth += currentPosition;
                                 listOfTimeStamps.Add(DateTimeAxis.ToDouble(currentComprTimestamp));  // Set X 
                                 listOfPositions.Add(currentPosition); //Set Y
 
                                 //  Time at Compression bottom 
                                 currentComprTimestamp = currentComprTimestamp.AddMilliseconds(compressionSet.Stroke_hold_duration / 100.0);
                                 currentPosition = FilterCompressionTimeData((compressionSet.Stroke_hold_pos * PostionScalarAdjustment) - initialCompressionDepth);
-                                holder += currentPosition;
+                                compressionDepth += currentPosition;
 
                                 listOfTimeStamps.Add(DateTimeAxis.ToDouble(currentComprTimestamp));  // Set X 
                                 listOfPositions.Add(currentPosition); //Set Y
@@ -284,17 +281,16 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                                 listOfTimeStamps.Add(DateTimeAxis.ToDouble(currentComprTimestamp));  // Set X 
                                 listOfPositions.Add(currentPosition); //Set Y
 
-                                // holder becomes the mean of the down and hold positions. This is
-                                // the compression's depth, and it also gates plotting and counting
-                                // below.
-                                holder /= 2.0;
-                                cumulativeCompressionDepth += holder;
+                                // compressionDepth becomes the mean of the down and hold
+                                // positions. It also gates plotting and counting below.
+                                compressionDepth /= 2.0;
+                                cumulativeCompressionDepth += compressionDepth;
 
 
                                 // Compressions with a depth of zero or less are neither plotted
                                 // nor counted, but their depth still enters
                                 // cumulativeCompressionDepth.
-                                if (holder > 0)
+                                if (compressionDepth > 0)
                                 {
                                     try
                                     {
@@ -389,9 +385,9 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
                         protocolCompressionCount = numProtocolCompressions;
                         totalCompressionCount = numTotalCompressions;
 
-                        FirstValidCompressionTimestamp = compressionEndDate;
+                        FirstValidCompressionTimestamp = firstCompressionDate;
                         // The active window ends 1 s after the last compression.
-                        FinalValidCompressionTimestamp = compressionStartDate.Add(TimeSpan.FromMilliseconds(1000));
+                        FinalValidCompressionTimestamp = lastCompressionDate.Add(TimeSpan.FromMilliseconds(1000));
 
                         TimeSpan timeToFirstCompression = DetermineStartCompressionEvent(FirstValidCompressionTimestamp);
                         // activeDuration = last + 1 s − first + timeToFirstCompression. E.g. first
@@ -500,7 +496,7 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
 
             // The compression fraction as a whole percent. E.g. 30 s paused of 120 s active gives
             // 75.
-            var determinedPauses = Math.Round(boundPercent((1 - (totalTimePaused.TotalMilliseconds / activeDuration.TotalMilliseconds)) * 100));
+            var activePercent = Math.Round(boundPercent((1 - (totalTimePaused.TotalMilliseconds / activeDuration.TotalMilliseconds)) * 100));
             double protocolRuntimeCounter = 0;
             double continuousRunTimeCounter = 0;
             foreach (Tuple<string,double> data in CompressionOverViewData)
@@ -527,8 +523,8 @@ namespace NorleNor.CalnoTor.Helpers.DataProcessors
             continuousRunTimeCounter /= 1000;
             // The fraction is split by run-time share. E.g. 60 s protocol and 20 s continuous of
             // 75 give 56 and 19, so the rounded slices need not sum to 100.
-            double calcedProtPercent = Math.Round(boundPercent((protocolRuntimeCounter / (protocolRuntimeCounter + continuousRunTimeCounter)) * determinedPauses));
-            double calcedContPercent = Math.Round(boundPercent((continuousRunTimeCounter / (protocolRuntimeCounter + continuousRunTimeCounter)) * determinedPauses));
+            double calcedProtPercent = Math.Round(boundPercent((protocolRuntimeCounter / (protocolRuntimeCounter + continuousRunTimeCounter)) * activePercent));
+            double calcedContPercent = Math.Round(boundPercent((continuousRunTimeCounter / (protocolRuntimeCounter + continuousRunTimeCounter)) * activePercent));
 
             double calcedPauseRatio = Math.Round(boundPercent(((totalTimePaused.TotalMilliseconds / activeDuration.TotalMilliseconds) * 100)));
             compressionFraction = 100 - calcedPauseRatio;
