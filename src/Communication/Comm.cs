@@ -59,7 +59,7 @@ namespace Communication
         /// </summary>
         void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            List<int> tmplst = new List<int>();
+            List<int> received = new List<int>();
             try
             {
                 // Drains whatever is buffered right now. A device message can be split across
@@ -67,14 +67,13 @@ namespace Communication
                 // frame.
                 while (port.BytesToRead > 0)
                 {
-                    int tmp = port.ReadByte();
-                    tmplst.Add(tmp);
+                    received.Add(port.ReadByte());
                 }
                 // Empty reads are dropped, so the callback never receives an empty list.
-                if (tmplst != null && tmplst.Count > 0)
+                if (received != null && received.Count > 0)
                 {
                     //Call event handler back in the application
-                    DataReceived(tmplst);
+                    DataReceived(received);
                 }
             }
             catch (Exception)
@@ -124,8 +123,8 @@ namespace Communication
             {
                 // The CRC16 is seeded with 0xFFFF over the command bytes, and its bytes are
                 // appended after the payload.
-                byte[] getCRC = oCRC.CRC16(cmd, 0xFFFF);
-                byte[] send = oCRC.AppendBytes(cmd, getCRC);
+                byte[] crcBytes = oCRC.CRC16(cmd, 0xFFFF);
+                byte[] send = oCRC.AppendBytes(cmd, crcBytes);
 
                 try
                 {

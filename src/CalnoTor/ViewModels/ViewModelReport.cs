@@ -185,7 +185,6 @@ namespace NorleNor.CalnoTor.ViewModels
             }
             reportDate = DateTime.Now;
             eventID = _eventID;
-            string _reportDirectory = reportDirectory;
             
             string eventDate = eventStartDate.ToString("yyyy-MM-dd");
             
@@ -204,7 +203,7 @@ namespace NorleNor.CalnoTor.ViewModels
             // Holds the file name: event start, event id, then the current minutes, seconds and
             // milliseconds with the dot dropped. For example, 12:34.567 gives 1234567, which
             // varies the name between runs for the same event.
-            _reportDirectory = string.Format("{0}_{1}_{2}.pdf", eventDate, eventID, DateTime.Now.ToString("mmss.fff").Replace(".", ""));
+            string pdfName = string.Format("{0}_{1}_{2}.pdf", eventDate, eventID, DateTime.Now.ToString("mmss.fff").Replace(".", ""));
           
 
             // Styles are added after the content is built but before rendering. The tables refer
@@ -222,7 +221,7 @@ namespace NorleNor.CalnoTor.ViewModels
             {
                 // Output goes to the report directory, then a folder named by the device serial
                 // number, then the file name built above.
-                filename = string.Format(@"{0}\{1}\{2}", reportDirectory, armSerialNumber, _reportDirectory);
+                filename = string.Format(@"{0}\{1}\{2}", reportDirectory, armSerialNumber, pdfName);
 
                 //check if directory exists
                 if (!Directory.Exists(reportDirectory))
@@ -262,7 +261,7 @@ namespace NorleNor.CalnoTor.ViewModels
 
         private void WaterMark(string filename)
         {
-            XFont emberReport = new XFont("Times New Roman", 80, XFontStyle.BoldItalic);
+            XFont watermarkFont = new XFont("Times New Roman", 80, XFontStyle.BoldItalic);
             PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(filename);
 
             // Version of PDF must be at least 1.4 to support graphics states
@@ -279,7 +278,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 // Append draws on top of the existing page content.
                 XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append); 
 
-                XSize msize = gfx.MeasureString("DRAFT · DRAFT · DRAFT", emberReport );
+                XSize msize = gfx.MeasureString("DRAFT · DRAFT · DRAFT", watermarkFont );
 
                 // Translating, rotating and translating back turns the drawing about the page
                 // centre. The angle follows the page diagonal: on Letter, 612 x 792 points,
@@ -291,7 +290,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 XGraphicsPath pathBack = new XGraphicsPath();
                 // The text is placed so that its measured box is centred on the page before the
                 // rotation applies.
-                pathBack.AddString("DRAFT · DRAFT · DRAFT", emberReport.FontFamily, XFontStyle.BoldItalic, 80,new PdfSharpCore.Drawing.XPoint((page.Width -msize.Width)/2,(page.Height-msize.Height)/2), PdfSharpCore.Drawing.XStringFormats.Default);
+                pathBack.AddString("DRAFT · DRAFT · DRAFT", watermarkFont.FontFamily, XFontStyle.BoldItalic, 80,new PdfSharpCore.Drawing.XPoint((page.Width -msize.Width)/2,(page.Height-msize.Height)/2), PdfSharpCore.Drawing.XStringFormats.Default);
                 // Alpha 50 of 255 makes the outline and fill about 20 percent opaque, so the page
                 // content stays readable under the mark.
                 XPen pen = new XPen(XColor.FromArgb(50,75,0,130),3);
@@ -598,7 +597,7 @@ namespace NorleNor.CalnoTor.ViewModels
             row.Cells[3].AddParagraph("Compression Depth");
             // Stored depth is divided by 1000, then 0.1 inch is taken off, so 2100 prints as 2 in.
             // The average depth in the compression summary takes the same 0.1 off.
-            row.Cells[4].AddParagraph(string.Format("{0} in.", (rmc.CompressionDepth / 1000d - 0.1)).ToString());
+            row.Cells[4].AddParagraph(string.Format("{0} in.", (rmc.CompressionDepth / 1000d - 0.1)));
             row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
             row = table.AddRow();
@@ -1074,7 +1073,7 @@ namespace NorleNor.CalnoTor.ViewModels
             row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             
             List<DataTag> fullTagList = selectedEvent.GetTagList();
-            List<DataTag> fileredTagList = new List<DataTag>();
+            List<DataTag> filteredTagList = new List<DataTag>();
             //populating the data tags
             foreach(DataTag dataTag in fullTagList){
                 // Whitelist: only the tag names listed fall through to the Add below, and every
@@ -1118,30 +1117,30 @@ namespace NorleNor.CalnoTor.ViewModels
                     default:
                         continue; 
                 }
-                fileredTagList.Add(dataTag);
+                filteredTagList.Add(dataTag);
             }
-            DateTime tempDateTime;
+            DateTime tagDateTime;
             string currentBattID;
             //post the rest of the data tags
-            int compressionCounter = 0;
+            int shadingCounter = 0;
             string lastBattID = "";
             // The loop below relies on the order of this list, both to attach value tags to the
             // preceding timestamped row and to pair battery ids with the most recent charges.
-            List<TagHeaders> eventDataTagsAsStr = selectedEvent.TagList2StringList(fileredTagList);
+            List<TagHeaders> eventDataTagsAsStr = selectedEvent.TagList2StringList(filteredTagList);
             List<string> chargeStateHolder = new List<string>();
             DateTime lastDateTime = DateTime.MinValue;
             foreach (TagHeaders eventData in eventDataTagsAsStr)
             {
                
-                tempDateTime = new DateTime();
+                tagDateTime = new DateTime();
                 //handle errors transfering text to date time
                 try
                 {
-                    // TryParse does not throw. When data is not a date it sets tempDateTime to
+                    // TryParse does not throw. When data is not a date it sets tagDateTime to
                     // DateTime.MinValue, the same instant as the "0001/1/01" literal tested below,
                     // so every non-date tag (battery id, charge, other values) takes the untimed
                     // branch.
-                    DateTime.TryParse(eventData.data, out tempDateTime);
+                    DateTime.TryParse(eventData.data, out tagDateTime);
                 }
                 catch (Exception e)
                 {
@@ -1149,20 +1148,20 @@ namespace NorleNor.CalnoTor.ViewModels
                 }
 
                 //charge state time check
-                if (tempDateTime.Date != lastDateTime.Date && tempDateTime != DateTime.MinValue)
+                if (tagDateTime.Date != lastDateTime.Date && tagDateTime != DateTime.MinValue)
                 {
                     // A date heading row is added when the date differs from the last
                     // timestamped row. Untimed tags are excluded, so they never start a heading.
                     // lastDateTime starts at DateTime.MinValue and only timestamped rows update
                     // it.
                     row = table.AddRow();
-                    row.Cells[0].AddParagraph(TimeDefinition(tempDateTime).ToString("yyyy/MM/dd"));
+                    row.Cells[0].AddParagraph(TimeDefinition(tagDateTime).ToString("yyyy/MM/dd"));
                     row.Cells[0].MergeRight = table.Columns.Count-1;
                     row.Shading.Color = new Color(225, 225, 225);
                 }
 
                 //checking for blank time stamps in the old ARMs, manually setting to 1/1/0001
-                if (tempDateTime.Equals(DateTime.Parse("0001/1/01 00:00:00")))
+                if (tagDateTime.Equals(DateTime.Parse("0001/1/01 00:00:00")))
                 {
                     //look for battery changes due to not having large rows for it
                     if(eventData.dataType == "BATTID")
@@ -1263,10 +1262,10 @@ namespace NorleNor.CalnoTor.ViewModels
                             row.Cells[2].Style = "Warning";
                         }
                      
-                        //check if compressionCounter is odd or even
-                        if ((compressionCounter % 2) == 0)
+                        //check if shadingCounter is odd or even
+                        if ((shadingCounter % 2) == 0)
                         {
-                            // compressionCounter alternates the row shading. Timestamped rows and
+                            // shadingCounter alternates the row shading. Timestamped rows and
                             // value tags both advance it, so a row's shading can flip again when a
                             // value is written into it.
                             row.Shading.Color = Colors.WhiteSmoke;
@@ -1275,7 +1274,7 @@ namespace NorleNor.CalnoTor.ViewModels
                         {
                             row.Shading.Color = Colors.White;
                         }
-                        compressionCounter++;
+                        shadingCounter++;
                     }
 
                 }
@@ -1284,9 +1283,9 @@ namespace NorleNor.CalnoTor.ViewModels
                     // Timestamped tags open a new row with the time shown through TimeDefinition.
                     // The data text is not printed here, since for these tags it is the timestamp
                     // itself.
-                    lastDateTime = tempDateTime;
+                    lastDateTime = tagDateTime;
                     row = table.AddRow();
-                    row.Cells[0].AddParagraph(TimeDefinition(tempDateTime).ToString("HH:mm:ss"));
+                    row.Cells[0].AddParagraph(TimeDefinition(tagDateTime).ToString("HH:mm:ss"));
                     row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph(eventData.dataType.Replace("_", " "));
                     row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
@@ -1301,8 +1300,8 @@ namespace NorleNor.CalnoTor.ViewModels
                         row.Cells[1].Style = "Warning";
                         row.Cells[2].Style = "Warning";
                     }
-                    //check if compressionCounter is odd or even
-                    if ((compressionCounter % 2) == 0)
+                    //check if shadingCounter is odd or even
+                    if ((shadingCounter % 2) == 0)
                     {
                         row.Shading.Color = Colors.WhiteSmoke;
                     }
@@ -1310,26 +1309,26 @@ namespace NorleNor.CalnoTor.ViewModels
                     {
                         row.Shading.Color = Colors.White;
                     }
-                    compressionCounter++;
+                    shadingCounter++;
                 }
                 //end of else is time parsed
             }
 
             //filling the edge case where we find a battery Serial number change 
             //but the charge state stays the same 
-            TagHeaders lastBatID = eventDataTagsAsStr.FindLast(a => a.dataType == "BATTID");
+            TagHeaders lastBattIdTag = eventDataTagsAsStr.FindLast(a => a.dataType == "BATTID");
             // After the log, the last battery id and last charge in the whole list are printed
             // again as a closing pair. This happens whenever both kinds of tag were present,
             // whether or not the id changed.
-            TagHeaders lastBatCharge = eventDataTagsAsStr.FindLast(a => a.dataType == "BATTERY_CHARGE");
-            if (lastBatID != null && lastBatCharge != null)
+            TagHeaders lastChargeTag = eventDataTagsAsStr.FindLast(a => a.dataType == "BATTERY_CHARGE");
+            if (lastBattIdTag != null && lastChargeTag != null)
             {
                 row = table.AddRow();
                 row.Cells[1].AddParagraph("BATTERY SERIAL NUMBER");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                 row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 // Built as in the log rows above: "123" prints as 550000123.
-                row.Cells[2].AddParagraph(string.Format("5500{0}", lastBatID.data.PadLeft(5, '0')));
+                row.Cells[2].AddParagraph(string.Format("5500{0}", lastBattIdTag.data.PadLeft(5, '0')));
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                 
 
@@ -1337,7 +1336,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 row.Cells[1].AddParagraph("BATTERY CHARGE");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                 row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-                row.Cells[2].AddParagraph(string.Format("{0}%", lastBatCharge.data));
+                row.Cells[2].AddParagraph(string.Format("{0}%", lastChargeTag.data));
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
 
@@ -1393,11 +1392,9 @@ namespace NorleNor.CalnoTor.ViewModels
             int labelCounter = 1;
             foreach (Tuple<string, double> tupleData in piData)
             {
-                string storyPoint = tupleData.Item1;
-                double Value = tupleData.Item2;
                 // labelCounter starts at 1, so the first slice takes colorProtocol, and later
                 // slices alternate with colorContinuous.
-                pieSeries.Slices.Add(new PieSlice(storyPoint, Value) { Fill = (OxyColor)colors[labelCounter % 2] });
+                pieSeries.Slices.Add(new PieSlice(tupleData.Item1, tupleData.Item2) { Fill = (OxyColor)colors[labelCounter % 2] });
                 labelCounter++;
             }
 
@@ -1439,8 +1436,7 @@ namespace NorleNor.CalnoTor.ViewModels
                 stream.Read(buffer, 0, length);
                 // ImageFromAddress turns this "base64:" string into the image AddImage takes, so
                 // the chart is never written to disk.
-                string imageFileName = "base64:" + Convert.ToBase64String(buffer);
-                return imageFileName;
+                return "base64:" + Convert.ToBase64String(buffer);
             }
             return "";
         }

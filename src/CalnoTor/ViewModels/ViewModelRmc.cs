@@ -53,14 +53,14 @@ namespace NorleNor.CalnoTor.ViewModels
             return Dict2List(this.rmc.GetLogSession());
         }
 
-        private List<Tuple<string, string>> Dict2List(Dictionary<string, string> _tDict)
+        private List<Tuple<string, string>> Dict2List(Dictionary<string, string> dictionary)
         {
             var DataList = new List<Tuple<string, string>>();
 
             // The tuples follow the dictionary's enumeration order.
-            foreach (var dataTag in _tDict)
+            foreach (var pair in dictionary)
             {
-                DataList.Add(Tuple.Create(dataTag.Key, dataTag.Value));
+                DataList.Add(Tuple.Create(pair.Key, pair.Value));
             }
 
             return DataList;
