@@ -110,21 +110,21 @@ namespace NorleNor
             RefreshFileList();
 
             // Init pictures
-            picturePower.Image = (Image)NorleNor.Properties.Resources.NorleNorX;
-            pictureUSB.Image = (Image)NorleNor.Properties.Resources.NorleNorX;
+            picturePower.Image = NorleNor.Properties.Resources.NorleNorX;
+            pictureUSB.Image = NorleNor.Properties.Resources.NorleNorX;
         }
         private void CreateCalnoTorImageList()
         {
             // Main Tab control
-            imageList.Images.Add("historyEnabled", (Image)NorleNor.Properties.Resources.history_list_enabled);
-            imageList.Images.Add("historyDisabled", (Image)NorleNor.Properties.Resources.history_list_disabled);
-            imageList.Images.Add("historyEnabledError", (Image)NorleNor.Properties.Resources.history_list_enabled_error);
-            imageList.Images.Add("historyDisabledError", (Image)NorleNor.Properties.Resources.history_list_disabled_error);
+            imageList.Images.Add("historyEnabled", NorleNor.Properties.Resources.history_list_enabled);
+            imageList.Images.Add("historyDisabled", NorleNor.Properties.Resources.history_list_disabled);
+            imageList.Images.Add("historyEnabledError", NorleNor.Properties.Resources.history_list_enabled_error);
+            imageList.Images.Add("historyDisabledError", NorleNor.Properties.Resources.history_list_disabled_error);
 
-            imageList.Images.Add("logEnabled", (Image)NorleNor.Properties.Resources.log_list_enabled);
-            imageList.Images.Add("logDisabled", (Image)NorleNor.Properties.Resources.log_list_disabled);
-            imageList.Images.Add("logEnabledError", (Image)NorleNor.Properties.Resources.log_list_enabled_error);
-            imageList.Images.Add("logDisabledError", (Image)NorleNor.Properties.Resources.log_list_disabled_error);
+            imageList.Images.Add("logEnabled", NorleNor.Properties.Resources.log_list_enabled);
+            imageList.Images.Add("logDisabled", NorleNor.Properties.Resources.log_list_disabled);
+            imageList.Images.Add("logEnabledError", NorleNor.Properties.Resources.log_list_enabled_error);
+            imageList.Images.Add("logDisabledError", NorleNor.Properties.Resources.log_list_disabled_error);
 
             imageList.ColorDepth = ColorDepth.Depth24Bit;
 
@@ -145,9 +145,9 @@ namespace NorleNor
             SetCompanyLogo();
 
             // Sets the Label attached to the PictureBox for the software version
-            Assembly asmbl8 = Assembly.GetExecutingAssembly();
-            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(asmbl8.Location);
-            FileInfo fileInfo = new FileInfo(asmbl8.Location);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
+            FileInfo fileInfo = new FileInfo(assembly.Location);
             string fileVersion = string.Format("v{0}.{1}", fileVersionInfo.FileMajorPart, fileVersionInfo.FileMinorPart);
             string fileUdid = rm.GetString("strSoftwareUdid");
 
@@ -230,7 +230,7 @@ namespace NorleNor
         /// </summary>
         private void AppSettingsSetup(bool recreate = false)
         {
-            string defiDataFolder = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
+            string settingsFilePath = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
             Directory.CreateDirectory(string.Format("{0}\\{1}", appDataLocalFolder, "Velralor"));
 
             // Overwrite file location if user decides to recreate
@@ -238,15 +238,15 @@ namespace NorleNor
             {
                 try
                 {
-                    if (File.Exists(defiDataFolder))
+                    if (File.Exists(settingsFilePath))
                     {
-                        File.Delete(defiDataFolder);
+                        File.Delete(settingsFilePath);
                         XDocument xDoc = new XDocument(
                             new XElement("appSettings",
                             new XElement("rootDirectory","C:\\"),
                             new XElement("historicalRootDirectories",
                             new XElement("previousRootDirectory", "C:\\"))));
-                        xDoc.Save(defiDataFolder);
+                        xDoc.Save(settingsFilePath);
 
                     }
                     else
@@ -256,7 +256,7 @@ namespace NorleNor
                             new XElement("rootDirectory", "C:\\"),
                             new XElement("historicalRootDirectories",
                             new XElement("previousRootDirectory", "C:\\"))));
-                        xDoc.Save(defiDataFolder);
+                        xDoc.Save(settingsFilePath);
                     }
                 }
                 catch (Exception ex)
@@ -268,14 +268,14 @@ namespace NorleNor
                 // Check exisitence of file in NorleNor userfolder
                 try
                 {
-                    if (!File.Exists(defiDataFolder))
+                    if (!File.Exists(settingsFilePath))
                     {
                         XDocument xDoc = new XDocument(
                         new XElement("appSettings",
                         new XElement("rootDirectory", "C:\\"),
                         new XElement("historicalRootDirectories",
                         new XElement("previousRootDirectory", "C:\\"))));
-                        xDoc.Save(defiDataFolder);
+                        xDoc.Save(settingsFilePath);
                     }
                 }
                 catch (Exception ex)
@@ -295,8 +295,8 @@ namespace NorleNor
             try
             {
                 XmlDocument doc = new XmlDocument();
-                string defiDataFolder = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
-                doc.Load(defiDataFolder);
+                string settingsFilePath = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
+                doc.Load(settingsFilePath);
 
                 XmlNode root = doc.DocumentElement;
                 XmlNode rootDir = root.SelectSingleNode("rootDirectory");
@@ -334,27 +334,27 @@ namespace NorleNor
         private void AppSettingsHandler(bool LoadDefault = false)
         {
             XmlDocument doc = new XmlDocument();
-            string defiDataFolder = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
+            string settingsFilePath = string.Format("{0}\\{1}\\{2}", appDataLocalFolder, "Velralor", "appSettings.xml");
             if (LoadDefault)
             {
                 try
                 {
-                    doc.Load(defiDataFolder);
+                    doc.Load(settingsFilePath);
                     XmlNode root = doc.DocumentElement;
                     XmlNode rootDir = root.SelectSingleNode("rootDirectory");
                     rootDir.InnerText = "C:\\";
-                    doc.Save(defiDataFolder);
+                    doc.Save(settingsFilePath);
                 }
                 catch (Exception ex)
                 {
                     
                     MessageBox.Show(rm.GetString("strDirectoryNotFound"));
                     AppSettingsSetup(true);
-                    doc.Load(defiDataFolder);
+                    doc.Load(settingsFilePath);
                     XmlNode root = doc.DocumentElement;
                     XmlNode rootDir = root.SelectSingleNode("rootDirectory");
                     rootDir.InnerText = "C:\\";
-                    doc.Save(defiDataFolder);
+                    doc.Save(settingsFilePath);
                 }
                 
             }
@@ -369,22 +369,22 @@ namespace NorleNor
                     //Write to XML that file location has been changed
                     try
                     {
-                        doc.Load(defiDataFolder);
+                        doc.Load(settingsFilePath);
                         XmlNode root = doc.DocumentElement;
                         XmlNode rootDir = root.SelectSingleNode("rootDirectory");
                         rootDir.InnerText = fileParsepath;
-                        doc.Save(defiDataFolder);
+                        doc.Save(settingsFilePath);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show(rm.GetString("strDirectoryNotFound"));
                         AppSettingsSetup(true);
                         //Write to XML that file location has been changed
-                        doc.Load(defiDataFolder);
+                        doc.Load(settingsFilePath);
                         XmlNode root = doc.DocumentElement;
                         XmlNode rootDir = root.SelectSingleNode("rootDirectory");
                         rootDir.InnerText = fileParsepath;
-                        doc.Save(defiDataFolder);
+                        doc.Save(settingsFilePath);
                     }
                     
                     // Write to XML whether not this is a new directory
@@ -392,22 +392,22 @@ namespace NorleNor
                     XmlNode rootDirHistoric = rootHist.SelectSingleNode("historicalRootDirectories");
 
                     XmlNodeList childRootDirectoryNodes = rootDirHistoric.ChildNodes;
-                    // Despite its name, true here means the chosen path is not yet in the history
-                    // list. It is cleared when a matching entry is found.
-                    Boolean foundDuplicate = true;
+                    // True while the chosen path is not yet in the history list. It is cleared
+                    // when a matching entry is found.
+                    Boolean isNewDirectory = true;
                     foreach (XmlNode node in childRootDirectoryNodes)
                     {
                         if (node.InnerText == fileParsepath)
-                        { foundDuplicate = false; }
+                        { isNewDirectory = false; }
                         if (node.InnerText.Trim() == "")
                         { rootDirHistoric.RemoveChild(node); }
                     }
-                    if (foundDuplicate)
+                    if (isNewDirectory)
                     {
                         XmlElement newDirectory = doc.CreateElement("previousRootDirectory");
                         newDirectory.InnerText = fileParsepath;
                         rootDirHistoric.AppendChild(newDirectory);
-                        doc.Save(defiDataFolder);
+                        doc.Save(settingsFilePath);
                     }
                 }
             }
@@ -493,8 +493,8 @@ namespace NorleNor
             // holds its software version, and both are non-empty. Anything else clears the panel.
             if (lblUnitSNValue.Text == activeARM.ArmSerialNumber && txtAdditionalInfo.Text.Contains(activeARM.UnitSoftwareVersion) && activeARM.ArmSerialNumber != "" && activeARM.UnitSoftwareVersion != "")
             {
-                picturePower.Image = (Image)NorleNor.Properties.Resources.NorleNorCheck;
-                buttonDownload.Image = (Image)NorleNor.Properties.Resources.NorleNorDownloadEnabled;
+                picturePower.Image = NorleNor.Properties.Resources.NorleNorCheck;
+                buttonDownload.Image = NorleNor.Properties.Resources.NorleNorDownloadEnabled;
             }
             else
             {
@@ -735,11 +735,11 @@ namespace NorleNor
                 // Update UI image with check or red X
                 if (combinedPorts.Any())
                 {
-                    pictureUSB.Image = (Image)NorleNor.Properties.Resources.NorleNorCheck;
+                    pictureUSB.Image = NorleNor.Properties.Resources.NorleNorCheck;
                 }
                 else
                 {
-                    pictureUSB.Image = (Image)NorleNor.Properties.Resources.NorleNorX;
+                    pictureUSB.Image = NorleNor.Properties.Resources.NorleNorX;
                 }
 
                 // Setup Source collection and assign to comboboxes
@@ -771,18 +771,18 @@ namespace NorleNor
         private void bgwConnect2ARM_DoWork(object sender, DoWorkEventArgs e)
         {
             bool result;
-            foreach (string c_arm in connectedARMs)
+            foreach (string portName in connectedARMs)
             {
                 try
                 {
-                    if (!initializedARMs.Exists(arm => arm.Item2.Equals(c_arm)))
+                    if (!initializedARMs.Exists(arm => arm.Item2.Equals(portName)))
                     {
-                        initializedARMs.Add(Tuple.Create(new ARM(c_arm), c_arm, false));
+                        initializedARMs.Add(Tuple.Create(new ARM(portName), portName, false));
                     }
 
                     // activeARM is reassigned on this worker thread; the UI thread's timer stays
                     // out while it runs.
-                    activeARM = initializedARMs.Find(arm => arm.Item2.Equals(c_arm)).Item1;
+                    activeARM = initializedARMs.Find(arm => arm.Item2.Equals(portName)).Item1;
                     activeARM.InitializePort();
 
                     if (activeARM.connected)
@@ -885,10 +885,7 @@ namespace NorleNor
                 // Norlenor connected!
 				if (result)
                 {
-                    bool result2 = false;
-
-					result2 = ConfigureActiveArmMode();
-                    if (!result2)
+                    if (!ConfigureActiveArmMode())
                     {
                         activeARM.connected = false;
                     }
@@ -937,16 +934,16 @@ namespace NorleNor
         /// </summary>
         private void bgwDownloadProgress_DoWork(object sender, DoWorkEventArgs e)
         {
-            FileType FileType = (FileType)e.Argument;
+            FileType fileType = (FileType)e.Argument;
             // Download RMH/RML file
-            if (FileType != FileType.rmc)
+            if (fileType != FileType.rmc)
             {
                 // Request battery information for eCapture
                 activeARM.RequestBatteryInformation();
                 // Battery information is requested and given 500 ms before the extract command is
                 // sent.
                 Thread.Sleep(500);
-                activeARM.SendDataExtract(FileType);
+                activeARM.SendDataExtract(fileType);
 
                 // Wait for Transition to state
                 Thread.Sleep(100);
@@ -978,7 +975,7 @@ namespace NorleNor
             else
             {
                 int packet = 0;
-                int TempRmcSize = 0;
+                int previousRmcSize = 0;
                 bool ArmOn = IsArmPoweredOn(true);
                 if (ArmOn)
                 {
@@ -999,7 +996,7 @@ namespace NorleNor
                         { e.Cancel = true; return; }
                     }
 
-                    activeARM.SendDataExtract(FileType);
+                    activeARM.SendDataExtract(fileType);
 
                     // Wait for Transition to state
                     Thread.Sleep(100);
@@ -1009,7 +1006,7 @@ namespace NorleNor
                         // RmcConfigurationSize has not changed since the previous 100 ms sample,
                         // meaning data for the last packet has stopped arriving. On the first pass
                         // both values are 0, so packet 0 is sent at once.
-                        if (activeARM.RmcConfigurationSize == TempRmcSize)
+                        if (activeARM.RmcConfigurationSize == previousRmcSize)
                         {
                             // Progress here is the packet count times 3, not a percentage. Packet
                             // 20 reports 60, and from packet 35 onward (105) the bar stays at the
@@ -1026,7 +1023,7 @@ namespace NorleNor
                         { e.Cancel = true; break; }
 
                         // Check Progress
-                        TempRmcSize = activeARM.RmcConfigurationSize;
+                        previousRmcSize = activeARM.RmcConfigurationSize;
                     }
                 }
                 else
@@ -1298,7 +1295,7 @@ namespace NorleNor
 
                     if (maxDate != null)
                     {
-                        DateTime lastActiveMonth = (DateTime)maxDate;
+                        DateTime lastActiveMonth = maxDate;
 
                         // Sorted keeps the years ascending, so the last index below is always the
                         // most recent year.
@@ -1373,48 +1370,48 @@ namespace NorleNor
                 rmcDataReportProcessor = new RmcDataReportProcessor((DataRmc)e.Result);
 
                 /*Find relevant rmh/rml files - do it this way because device time is unreliable*/
-                string fileName = rmcDataReportProcessor.RmhFileName;
-                string fileName2 = rmcDataReportProcessor.RmlFileName;
-                string fileNameBase = rmcDataReportProcessor.RmcFileName;
+                string rmhFileName = rmcDataReportProcessor.RmhFileName;
+                string rmlFileName = rmcDataReportProcessor.RmlFileName;
+                string rmcFileName = rmcDataReportProcessor.RmcFileName;
                 string serialNum = rmcDataReportProcessor.DeviceSerialNumber;
                 singleFile = false;
 
                 // Find rmh file - if legacy rmc file won't have rmh file name
-                string file = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNum, fileName));
-                if (!file.Contains(".rmh")) // Add extra information if not provided for legacy rmc files
-                { file = file + ".rmh"; }
-                file = ProcessArmFile(fileNameBase, serialNum, file);
+                string rmhFile = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNum, rmhFileName));
+                if (!rmhFile.Contains(".rmh")) // Add extra information if not provided for legacy rmc files
+                { rmhFile = rmhFile + ".rmh"; }
+                rmhFile = ProcessArmFile(rmcFileName, serialNum, rmhFile);
 
                 // Find rml file - if legacy rmc file won't have rml file name
-                string file2 = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNum, fileName2));
-                if (!file2.Contains(".rml")) // Add extra information if not provided for legacy rmc files
-                { file2 = file2 + ".rml"; }
-                file2 = ProcessArmFile(fileNameBase, serialNum, file2);
+                string rmlFile = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNum, rmlFileName));
+                if (!rmlFile.Contains(".rml")) // Add extra information if not provided for legacy rmc files
+                { rmlFile = rmlFile + ".rml"; }
+                rmlFile = ProcessArmFile(rmcFileName, serialNum, rmlFile);
 
                 // If either companion file is missing, the view is built from the one that was
                 // found and no merge is done.
-                if (file2 == "" || file == "") { singleFile = true; }
+                if (rmlFile == "" || rmhFile == "") { singleFile = true; }
 
-                if (file != "")
+                if (rmhFile != "")
                 {
                     if (!bgwRmh.IsBusy)
                     {
                         Dictionary<int, Dictionary<int, ArmDataDefinition>> DataTypeDefinitions = def.velralorDataTypeDef;
                         List<object> args = new List<object>();
-                        args.Add(file);
+                        args.Add(rmhFile);
                         args.Add(DataTypeDefinitions);
 
                         bgwRmh.RunWorkerAsync(args);
                     }
                 }
 
-                if (file2 != "")
+                if (rmlFile != "")
                 {
                     if (!bgwRml.IsBusy)
                     {
                         Dictionary<int, Dictionary<int, ArmDataDefinition>> DataTypeDefinitions = def.velralorDataTypeDef;
                         List<object> args = new List<object>();
-                        args.Add(file2);
+                        args.Add(rmlFile);
                         args.Add(DataTypeDefinitions);
 
                         bgwRml.RunWorkerAsync(args);
@@ -1428,9 +1425,9 @@ namespace NorleNor
         /// ".rmc" swapped for the wanted extension, and returns "" if neither exists. For example,
         /// "unit_01.rmc" is retried as "unit_01.rmh".
         /// </summary>
-        private string ProcessArmFile(string rmcFileName, string serialNumber, string _file)
+        private string ProcessArmFile(string rmcFileName, string serialNumber, string filePath)
         {
-            string ret = _file;
+            string ret = filePath;
             string fileType = "";
             // Determine if file exist,.rmh/rml appended in Config data, if not make it
             if (ret.Contains(".rmh"))
@@ -1444,10 +1441,10 @@ namespace NorleNor
 
             if (!System.IO.File.Exists(ret))
             {
-                string file2 = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNumber, rmcFileName.Replace(".rmc", fileType)));
-                if (System.IO.File.Exists(file2))
+                string fileFromRmcName = Path.GetFullPath(string.Format("{0}\\{1}\\{2}", workingDirectory, serialNumber, rmcFileName.Replace(".rmc", fileType)));
+                if (System.IO.File.Exists(fileFromRmcName))
                 {
-                    ret = file2;
+                    ret = fileFromRmcName;
                 }
                 else
                 {
@@ -1491,10 +1488,10 @@ namespace NorleNor
             reset.Reset();
             // The switch is sent only when the port is not already at 576000. After the unit
             // acknowledges, the port has to be reopened at the new rate.
-            if (activeARM.BaudRate() != 576000)
+            if (activeARM.BaudRate() != CONSTANTS.BAUD_RATE_576000)
             {
                 Stopwatch wait = new Stopwatch();
-                activeARM.SetBaudrate(576000);
+                activeARM.SetBaudrate(CONSTANTS.BAUD_RATE_576000);
                 reset.Start();
                 while (!activeARM.currentState.Equals(typeof(Idle)) || activeARM.currentState.Equals(typeof(CommandFailed)))
                 {
@@ -1760,8 +1757,8 @@ namespace NorleNor
         private void NoNorleNored()
         {
             // Reset UI
-            picturePower.Image = (Image)NorleNor.Properties.Resources.NorleNorX;
-            buttonDownload.Image = (Image)NorleNor.Properties.Resources.NorleNorDownloadDisabled;
+            picturePower.Image = NorleNor.Properties.Resources.NorleNorX;
+            buttonDownload.Image = NorleNor.Properties.Resources.NorleNorDownloadDisabled;
             bool clearUiResult = ClearUI();
             panelSetArmConfiguration.Visible = false;
             activeARM.connected = false;
@@ -1777,10 +1774,10 @@ namespace NorleNor
         /// </summary>
         private bool ClearUI()
         {
-            bool UpdateUI = false;
+            bool serialNumberShown = false;
             if (lblUnitSNValue.Text != "")
             {
-                UpdateUI = true;
+                serialNumberShown = true;
             }
             lblUnitSNValue.Text = "";
             lblActiveArmComport.Text = "-----";
@@ -1793,7 +1790,7 @@ namespace NorleNor
             downloadProgressBar.Value = downloadProgressBar.Minimum;
             // DoEvents runs pending messages, and a pending timer tick can run inside this call.
             Application.DoEvents();
-            return UpdateUI;
+            return serialNumberShown;
         }
         #endregion
         #region Clean Up
@@ -1801,7 +1798,7 @@ namespace NorleNor
         /// Closing cancels the workers and returns the unit to normal mode with streaming on. The
         /// two 500 ms waits delay closing by about 1 s.
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             CleanUp();
         }
@@ -1861,12 +1858,12 @@ namespace NorleNor
                         {
                             // Takes the last path segment. For example, "C:\ACC\Logs\12345" gives
                             // "12345", and so does Mono's "C:\ACC\Logs/12345".
-                            string val = Path.GetFileName(folder);
-                            long num;
-                            if (Int64.TryParse(val, out num))
+                            string folderName = Path.GetFileName(folder);
+                            long serialNumber;
+                            if (Int64.TryParse(folderName, out serialNumber))
                             {
-                                if (!reportArmSnList.Contains(val) && (num != 0))
-                                { reportArmSnList.Add(val); }
+                                if (!reportArmSnList.Contains(folderName) && (serialNumber != 0))
+                                { reportArmSnList.Add(folderName); }
                             }
                         }
                     }
@@ -2059,7 +2056,7 @@ namespace NorleNor
                     {
                         // Clean UI or refresh current ARM
                         ClearUI();
-                        picturePower.Image = (Image)NorleNor.Properties.Resources.NorleNorX;
+                        picturePower.Image = NorleNor.Properties.Resources.NorleNorX;
 
                         if (!bgwUserSelectConnect2ARM.IsBusy)
                         {
@@ -2106,8 +2103,8 @@ namespace NorleNor
         private void pictureHelp_Click(object sender, EventArgs e)
         {
             string path = System.IO.Directory.GetCurrentDirectory();
-            string fileType = "*RAC-U1511*.pdf";
-            string[] files = System.IO.Directory.GetFiles(path, fileType);
+            string searchPattern = "*RAC-U1511*.pdf";
+            string[] files = System.IO.Directory.GetFiles(path, searchPattern);
             if(files.Length > 0)
             {
                 try
@@ -2258,10 +2255,10 @@ namespace NorleNor
 
                 // Add in RMH accounting for overlap
                 int overlap = 0;
-                foreach (DataEvent time in ViewRmh.rmx.dataCollection)
+                foreach (DataEvent rmhEvent in ViewRmh.rmx.dataCollection)
                 {
                    
-                    if (ViewRml.rmx.dataCollection.Exists(time2 => time2.startEventDate.Equals(time.startEventDate)))
+                    if (ViewRml.rmx.dataCollection.Exists(rmlEvent => rmlEvent.startEventDate.Equals(rmhEvent.startEventDate)))
                     {
                         overlap++;
                         // Scanning stops at the fourth rmh event whose start matches an rml event.
@@ -2272,7 +2269,7 @@ namespace NorleNor
                     }
                     else
                     {
-                        combinedCopy.AddToCollection(time);
+                        combinedCopy.AddToCollection(rmhEvent);
                     }
                         
                 }
@@ -2342,14 +2339,14 @@ namespace NorleNor
                     {
                         DataCollection dataCollection = new DataCollection();
                         List<DataEvent> dataEvents = new List<DataEvent>();
-                        string txtBoxText = "";
+                        string eventId = "";
                         // The placeholder text counts as no event ID. An ID with characters from
                         // Path.GetInvalidFileNameChars is rejected, and report generation ends
                         // after its message.
                         if (textBoxEventId.Text != "Set Custom Event ID..." && (textBoxEventId.Text.Trim() != ""))
                         {
-                            txtBoxText = textBoxEventId.Text;
-                            if (!IsValidFileName(txtBoxText))
+                            eventId = textBoxEventId.Text;
+                            if (!IsValidFileName(eventId))
                             {
                                 MessageBox.Show("Invalid character in Event ID!", "Event ID Error");
                                 textBoxEventId.Text = "Set Custom Event ID...";
@@ -2370,42 +2367,41 @@ namespace NorleNor
 
                         // TimeDifference from the rmc data is parsed with TimeSpan.Parse. A value
                         // that does not parse ends generation in the catch below, which shows why.
-                        string tmp = rmcDataReportProcessor.TimeDifference;
-                        TimeSpan correctTime = TimeSpan.Parse(tmp);
+                        TimeSpan correctTime = TimeSpan.Parse(rmcDataReportProcessor.TimeDifference);
 
                         // Generate Corresponding PDF with Header information
                         switch (dataCollection.fileType)
                         {
                             case "rml":
                                 RmlDataReportProcessor rmlReportProcessor = new RmlDataReportProcessor(dataCollection, useLocalTime, correctTime);
-                                ViewModelReport viewModelReport = new ViewModelReport(rmcDataReportProcessor, rmlReportProcessor, txtBoxText, reportDirectory);
+                                ViewModelReport rmlViewModelReport = new ViewModelReport(rmcDataReportProcessor, rmlReportProcessor, eventId, reportDirectory);
 
                                 // Add item to list box
-                                ComboboxItem item = new ComboboxItem();
-                                item.Text = Path.GetFileName(viewModelReport.ReportFileName);
-                                item.Value = viewModelReport.ReportFileName;
+                                ComboboxItem rmlItem = new ComboboxItem();
+                                rmlItem.Text = Path.GetFileName(rmlViewModelReport.ReportFileName);
+                                rmlItem.Value = rmlViewModelReport.ReportFileName;
 
                                 // Add report to Treeview control
-                                TreeNode fileNode = new TreeNode(item.Text) { Tag = item.Value }; // Fix issue #37 DFTL-265
+                                TreeNode rmlFileNode = new TreeNode(rmlItem.Text) { Tag = rmlItem.Value }; // Fix issue #37 DFTL-265
 
                                 // Add report to the top of the list
-                                treeViewGeneratedReports.Nodes.Insert(0, fileNode);
+                                treeViewGeneratedReports.Nodes.Insert(0, rmlFileNode);
 
                                 break;
                             case "rmh":
                                 RmhDataReportProcessor rmhReportProcessor = new RmhDataReportProcessor(dataCollection, useLocalTime, correctTime);
-                                ViewModelReport viewModelReport2 = new ViewModelReport(rmcDataReportProcessor, rmhReportProcessor, txtBoxText, reportDirectory);
+                                ViewModelReport rmhViewModelReport = new ViewModelReport(rmcDataReportProcessor, rmhReportProcessor, eventId, reportDirectory);
 
                                 // Add item to list box
-                                ComboboxItem item2 = new ComboboxItem();
-                                item2.Text = Path.GetFileName(viewModelReport2.ReportFileName);
-                                item2.Value = viewModelReport2.ReportFileName;
+                                ComboboxItem rmhItem = new ComboboxItem();
+                                rmhItem.Text = Path.GetFileName(rmhViewModelReport.ReportFileName);
+                                rmhItem.Value = rmhViewModelReport.ReportFileName;
 
                                 // Add report to Treeview control
-                                TreeNode fileNode2 = new TreeNode(item2.Text) { Tag = item2.Value }; // Fix issue #37 DFTL-265
+                                TreeNode rmhFileNode = new TreeNode(rmhItem.Text) { Tag = rmhItem.Value }; // Fix issue #37 DFTL-265
 
                                 // Add report to the top of the list
-                                treeViewGeneratedReports.Nodes.Insert(0, fileNode2);
+                                treeViewGeneratedReports.Nodes.Insert(0, rmhFileNode);
 
                                 break;
                             default:
@@ -2481,8 +2477,8 @@ namespace NorleNor
         private void buttonTabExtract_Click(object sender, EventArgs e)
         {
             // Request Menu Button Image based on current locale
-            buttonTabExtract.Image = (Image)NorleNor.Properties.Resources.menuButtonDownloadEnabled;
-            buttonTabReport.Image = (Image)NorleNor.Properties.Resources.menuButtonRecordsDisabled;
+            buttonTabExtract.Image = NorleNor.Properties.Resources.menuButtonDownloadEnabled;
+            buttonTabReport.Image = NorleNor.Properties.Resources.menuButtonRecordsDisabled;
 
             tabControl.SelectedTab = tabPageExtract;
 
@@ -2492,8 +2488,8 @@ namespace NorleNor
         private void buttonTabReport_Click(object sender, EventArgs e)
         {
             // Request Menu Button Image based on current locale
-            buttonTabExtract.Image = (Image)NorleNor.Properties.Resources.menuButtonDownloadDisabled;
-            buttonTabReport.Image = (Image)NorleNor.Properties.Resources.menuButtonRecordsEnabled;
+            buttonTabExtract.Image = NorleNor.Properties.Resources.menuButtonDownloadDisabled;
+            buttonTabReport.Image = NorleNor.Properties.Resources.menuButtonRecordsEnabled;
 
             tabControl.SelectedTab = tabPageReport;
 
@@ -2573,8 +2569,7 @@ namespace NorleNor
             try
             {
                 // The day string is parsed with the current culture.
-                DateTime tempDate = DateTime.Parse(e.Days[0]);
-                UpdateEventsList(tempDate);
+                UpdateEventsList(DateTime.Parse(e.Days[0]));
             }
             catch (Exception ex)
             {
@@ -2649,7 +2644,6 @@ namespace NorleNor
         {
             userActionPending = true;
             DateTime unitTime = new DateTime();
-            unitTime = default(DateTime);
             activeARM.RequestArmDateTime();
             Thread.Sleep(250);
             var computerTime = DateTime.Now; // Update Computer Time before processing
@@ -2820,7 +2814,7 @@ namespace NorleNor
                 if (newState)
                 {
                     // Update UI to reflect configuration settings
-                    pictureConfigurationSettings.Image = (Image)NorleNor.Properties.Resources.menuButtonConfigEnabled;
+                    pictureConfigurationSettings.Image = NorleNor.Properties.Resources.menuButtonConfigEnabled;
 
                     // Darken Extract page
                     pictureBoxDarkenExtract.Visible = true;
@@ -2837,7 +2831,7 @@ namespace NorleNor
                 }
                 else
                 {
-                    pictureConfigurationSettings.Image = (Image)NorleNor.Properties.Resources.menuButtonConfigDisabled;
+                    pictureConfigurationSettings.Image = NorleNor.Properties.Resources.menuButtonConfigDisabled;
                     pictureBoxDarkenExtract.Visible = false;
                     pictureBoxDarkenReport.Visible = false;
                 }
@@ -2852,7 +2846,7 @@ namespace NorleNor
         private void pictureBoxDarken_Click(object sender, EventArgs e)
         {
             panelConfiguration.Visible = false;
-            pictureConfigurationSettings.Image = (Image)NorleNor.Properties.Resources.menuButtonConfigDisabled;
+            pictureConfigurationSettings.Image = NorleNor.Properties.Resources.menuButtonConfigDisabled;
             pictureBoxDarkenExtract.Visible = false;
             pictureBoxDarkenReport.Visible = false;
         }
